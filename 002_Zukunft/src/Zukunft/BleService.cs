@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Windows.Devices.Bluetooth;
+using Windows.Devices.Bluetooth.Advertisement;
+using Windows.Devices.Bluetooth.GenericAttributeProfile;
+using Windows.Devices.Enumeration;
+using Windows.Storage.Streams;
+
+namespace Zukunft
+{
+    public partial class BleService
+    {
+        public delegate void _OnCharacteristicChanged(string deviceId, string characteristicId, byte[] data);
+        public _OnCharacteristicChanged Event_CharacteristicChanged;
+
+        public delegate void _OnDeviceEvent(string deviceId);
+        public _OnDeviceEvent Event_DeviceConnected;
+        public _OnDeviceEvent Event_DeviceDisconnected;
+
+        private Dictionary<string, BleDevice> bleDevicesById;
+
+        public void Connect(string deviceId, string serviceId, string[] characteristicId)
+        {
+            try
+            {
+                if (bleDevicesById == null)
+                {
+                    bleDevicesById = new Dictionary<string, BleDevice>();
+                }
+
+                var myDev = new BleDevice(deviceId, serviceId, characteristicId);
+
+                // Connecting runs on a background task, so this returns before the device is
+                // connected. Success is reported later through Event_DeviceConnected.
+                Task.Factory.StartNew(async () =>
+                {
+                    Boolean isConnected = await myDev.Connect();
+                    if (isConnected)
+                    {
+                        RegisteredDeviceEvents(myDev, deviceId);
+                    }
+                });
+            }
+            catch (System.Exception ex)
+            {
+            }
+        }
+
+        public void Write(string deviceId, string characteristicId, byte[] buf)
+        {
+            // Only devices whose connection finished and were registered can be written to. Other
+            // ids are ignored without notice.
+            if (bleDevicesById != null && bleDevicesById.ContainsKey(deviceId))
+            {
+                BleDevice dev = bleDevicesById[deviceId];
+                Task.Factory.StartNew(async () => { await dev.WriteValue(characteristicId, buf, true); });
+            }
+        }
+
+        /// <summary>
+        /// Only Connected and Disconnected raise events, keyed by the runtime DeviceId of the
+        /// sender.
+        /// </summary>
+        void OnConnectionStatusChanged(BluetoothLEDevice sender, object args)
+        {
+            try
+            {
+                if (sender.ConnectionStatus == BluetoothConnectionStatus.Disconnected)
+                {
+                    Event_DeviceDisconnected?.Invoke(sender.DeviceId);
+                }
+                if (sender.ConnectionStatus == BluetoothConnectionStatus.Connected)
+                {
+                    Event_DeviceConnected?.Invoke(sender.DeviceId);
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Status and value handlers are attached before the device is stored and announced. That
+        /// way no change after the announcement is missed.
+        /// </summary>
+        void RegisteredDeviceEvents(BleDevice myDev, string deviceId)
+        {
+            var device = myDev.bluetoothLeDevice;
+            device.ConnectionStatusChanged += OnConnectionStatusChanged;
+
+            // Forwards this device's notifications to the service-level event.
+            myDev.Event_CharacteristicChanged += (string deviceId, string charId, byte[] data) =>
+            {
+                Event_CharacteristicChanged(deviceId, charId, data);
+            };
+            foreach (var item in myDev.registeredCharByCharId)
+            {
+                var chara = item.Value;
+                chara.ValueChanged += myDev.OnCharacteristicChanged;
+            }
+
+            // Connecting again to the same id replaces the earlier entry.
+            if (bleDevicesById.ContainsKey(deviceId))
+            {
+                bleDevicesById[deviceId] = myDev;
+            }
+            else
+            {
+                bleDevicesById.Add(deviceId, myDev);
+            }
+
+            Event_DeviceConnected?.Invoke(deviceId);
+        }
+
+
+    }
+}
