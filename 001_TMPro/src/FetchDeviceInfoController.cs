@@ -83,7 +83,7 @@ public class FetchDeviceInfoController : IController
     /// </summary>
     BulbState BulbStatusConvert(double battery, DeviceInfo.ConnectStatus status)
     {
-        if (status == DeviceInfo.ConnectStatus.disconnected)
+        if (status == DeviceInfo.ConnectStatus.disconnect)
         {
             return BulbState.Disconnected;
         }

@@ -47,6 +47,8 @@ public class NamedPipeClient
     /// </summary>
     public void SendMessage(string message)
     {
+        // Events come from several threads; one frame is written at a time.
+        lock (this)
         try
         {
             StreamString streamString = new StreamString(client);
@@ -103,6 +105,9 @@ public class NamedPipeClient
             }
             else
             {
+                // End of stream: the server closed the pipe, so it is released and isConnected
+                // turns false.
+                if (len < 0) ioStream.Dispose();
                 return string.Empty;
             }
 

@@ -63,6 +63,22 @@ namespace Zukunft
             deviceWatcher.Start();
         }
 
+        /// <summary>
+        /// The handlers are detached before the stop, so DeviceWatcher_Stopped does not restart a
+        /// watcher stopped on request.
+        /// </summary>
+        public void StopBleDeviceWatcher()
+        {
+            if (deviceWatcher != null)
+            {
+                deviceWatcher.Added -= DeviceWatcher_Added;
+                deviceWatcher.Updated -= DeviceWatcher_Updated;
+                deviceWatcher.Removed -= DeviceWatcher_Removed;
+                deviceWatcher.Stopped -= DeviceWatcher_Stopped;
+                deviceWatcher.Stop();
+            }
+        }
+
         private void DeviceWatcher_Added(DeviceWatcher sender, DeviceInformation deviceInfo)
         {
             // Watcher callbacks arrive on pool threads, and this lock serialises access to

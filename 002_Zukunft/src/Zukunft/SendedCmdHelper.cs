@@ -21,7 +21,7 @@ namespace Zukunft
             return new CommandBuilder()
                    .AddactionType(ACTION_FOUNDED)
                    .AddDeviceId(deviceId)
-                   .AddArgs(deviceName)
+                   .AddArgs(new[] { deviceName })
                    .Get();
         }
 
@@ -56,7 +56,7 @@ namespace Zukunft
             return new CommandBuilder()
                    .AddactionType(ACTION_REGISTERED)
                    .AddDeviceId(deviceId)
-                   .AddCharIds(characteristicId)
+                   .AddCharIds(new[] { characteristicId })
                    .AddData(data)
                    .Get();
         }

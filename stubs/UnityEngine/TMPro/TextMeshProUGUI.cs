@@ -1,0 +1,7 @@
+// Stand-in for TextMeshPro's TextMeshProUGUI: the UI label.
+namespace TMPro
+{
+    public class TextMeshProUGUI : TMP_Text
+    {
+    }
+}

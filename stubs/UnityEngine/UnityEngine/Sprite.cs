@@ -1,0 +1,7 @@
+// Stand-in for Unity's Sprite: a blank placeholder image.
+namespace UnityEngine
+{
+    public sealed class Sprite : Object
+    {
+    }
+}

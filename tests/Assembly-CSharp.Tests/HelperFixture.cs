@@ -1,0 +1,76 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// One ModelsManager built as ControllerCenter builds it, served by the real helper process with
+/// two supported sensors and one other device around; Angleasy01 is paired to the left upper arm.
+/// </summary>
+public class HelperFixture : IDisposable
+{
+    public readonly ModelsManager Models;
+    public readonly List<string> Found = new List<string>();
+    public readonly List<string> Connected = new List<string>();
+    public readonly List<string> Disconnected = new List<string>();
+    readonly Process helper;
+
+    public HelperFixture()
+    {
+        UnityThread.initUnityThread(false);
+        Models = new ModelsManager();
+        var data = ScriptableObject.CreateInstance<BodyDeviceData>();
+        data.SetDeviceName(BodySegment.leftUpperArm, "Angleasy01");
+        Models.SetBodyDeviceData(data);
+        Models.OnDeviceFounded += Found.Add;
+        Models.OnDeviceConnected += Connected.Add;
+        Models.OnDeviceDisconnected += Disconnected.Add;
+        Models.EnableAutoConnectDevice();
+
+        // The helper is built beside the tests in the same configuration (bin/<config>/net48).
+        var bin = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+        string dll = Path.Combine(bin.FullName, "../../../../../002_Zukunft/bin", bin.Parent.Name, "net10.0/Zukunft.dll");
+        var start = new ProcessStartInfo("dotnet", '"' + Path.GetFullPath(dll) + '"') { UseShellExecute = false, RedirectStandardOutput = true };
+        start.EnvironmentVariables["BLE_DEVICES"] = "Angleasy01:80,Kapture02:55,Other03:40";
+        var ready = new ManualResetEventSlim();
+        helper = Process.Start(start);
+        helper.OutputDataReceived += (sender, e) => { if (e.Data == "Named Pipe Created") ready.Set(); };
+        helper.BeginOutputReadLine();
+        ready.Wait(10000);
+        // The app's end takes the helper's connects on pool threads, shortly after.
+        Thread.Sleep(200);
+    }
+
+    /// <summary>
+    /// Runs frames until the condition holds or the time is up; returns the condition.
+    /// </summary>
+    public static bool Until(Func<bool> condition, double seconds = 10)
+    {
+        var watch = Stopwatch.StartNew();
+        while (!condition())
+        {
+            if (watch.Elapsed.TotalSeconds > seconds)
+            {
+                return false;
+            }
+            EngineHost.Run(0.05);
+        }
+        return true;
+    }
+
+    public void Dispose()
+    {
+        Models.StopUpdateSensorAndSegment();
+        Models.Dispose();
+        // The helper ends on its next write to the closed pipes; an idle one is killed.
+        if (!helper.WaitForExit(3000))
+        {
+            helper.Kill();
+        }
+    }
+}
