@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.IO;
 using System.IO.Pipes;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.Json;
 using System.Threading;
@@ -21,6 +23,18 @@ sealed class HelperRun : IDisposable
     readonly BlockingCollection<CommandObject> received = new BlockingCollection<CommandObject>();
     readonly StringBuilder output = new StringBuilder();
     readonly Process helper;
+
+    /// <summary>
+    /// The app's tests may serve the same pipe names at the same time; on Linux a pipe lives
+    /// under TMPDIR (read at the first pipe), so these tests and their helpers keep theirs apart.
+    /// </summary>
+    [ModuleInitializer]
+    internal static void KeepPipesApart()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "zukunft-tests-" + Environment.ProcessId);
+        Directory.CreateDirectory(folder);
+        Environment.SetEnvironmentVariable("TMPDIR", folder);
+    }
 
     public HelperRun(string devices = "Angleasy01:80,Kapture02:55")
     {
