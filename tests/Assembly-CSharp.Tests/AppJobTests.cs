@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 using static HelperFixture;
@@ -140,16 +138,11 @@ public class AppJobTests : IClassFixture<SceneRun>
     [Fact]
     public void A09_DeployStreamsToALoopbackClientWhileTheToggleIsOn()
     {
-        var free = new TcpListener(IPAddress.Loopback, 0);
-        free.Start();
-        int port = ((IPEndPoint)free.LocalEndpoint).Port;
-        free.Stop();
+        int port = FreePort();
         Assert.True(Type(Side + "DeployPort", "x" + port));
         Assert.Equal(port.ToString(), Text(Side + "DeployPort"));
         Assert.True(Click(Side + "Deploy"));
-        TcpClient client = null;
-        Assert.True(Until(() => { try { client = new TcpClient("127.0.0.1", port); return true; } catch (SocketException) { return false; } }, 5));
-        using (client)
+        using (var client = DeployClient(port))
         {
             var stream = client.GetStream();
             stream.ReadTimeout = 3000;

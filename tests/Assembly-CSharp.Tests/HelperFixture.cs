@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -61,6 +63,28 @@ public class HelperFixture : IDisposable
             EngineHost.Run(0.05);
         }
         return true;
+    }
+
+    /// <summary>
+    /// A loopback port that nothing listens on now.
+    /// </summary>
+    public static int FreePort()
+    {
+        var free = new TcpListener(IPAddress.Loopback, 0);
+        free.Start();
+        int port = ((IPEndPoint)free.LocalEndpoint).Port;
+        free.Stop();
+        return port;
+    }
+
+    /// <summary>
+    /// A client of the deploy server on that port, once it listens (null when it never does).
+    /// </summary>
+    public static TcpClient DeployClient(int port)
+    {
+        TcpClient client = null;
+        Until(() => { try { client = new TcpClient("127.0.0.1", port); return true; } catch (SocketException) { return false; } }, 5);
+        return client;
     }
 
     public void Dispose()

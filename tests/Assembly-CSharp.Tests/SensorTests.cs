@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -64,15 +62,10 @@ public class SensorTests : IClassFixture<HelperFixture>
     [Fact]
     public void A09_DeployStreamsEulerFramesToALoopbackClient()
     {
-        var free = new TcpListener(IPAddress.Loopback, 0);
-        free.Start();
-        int port = ((IPEndPoint)free.LocalEndpoint).Port;
-        free.Stop();
+        int port = FreePort();
         f.Models.LocalRotationBySegment[BodySegment.leftHand] = Quaternion.Euler(0, 90, 0);
         f.Models.OpenIPCServer_TCP(port);
-        TcpClient client = null;
-        Assert.True(Until(() => { try { client = new TcpClient("127.0.0.1", port); return true; } catch (SocketException) { return false; } }, 5));
-        using (client)
+        using (var client = DeployClient(port))
         {
             var stream = client.GetStream();
             stream.ReadTimeout = 2000;
