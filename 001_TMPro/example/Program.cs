@@ -49,7 +49,7 @@ public static class Program
     /// <summary>
     /// Plays one command and returns its answer.
     /// </summary>
-    public static string Execute(string line)
+    static string Execute(string line)
     {
         string[] words = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
         string verb = words.Length > 0 ? words[0] : "";

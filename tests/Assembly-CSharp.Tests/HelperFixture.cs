@@ -34,18 +34,27 @@ public class HelperFixture : IDisposable
         Models.OnDeviceDisconnected += Disconnected.Add;
         Models.EnableAutoConnectDevice();
 
-        // The helper is built beside the tests in the same configuration (bin/<config>/net48).
-        var bin = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-        string dll = Path.Combine(bin.FullName, "../../../../../002_Zukunft/bin", bin.Parent.Name, "net10.0/Zukunft.dll");
-        var start = new ProcessStartInfo("dotnet", '"' + Path.GetFullPath(dll) + '"') { UseShellExecute = false, RedirectStandardOutput = true };
-        start.EnvironmentVariables["BLE_DEVICES"] = "Angleasy01:80,Kapture02:55,Other03:40";
         var ready = new ManualResetEventSlim();
-        helper = Process.Start(start);
-        helper.OutputDataReceived += (sender, e) => { if (e.Data == "Named Pipe Created") ready.Set(); };
-        helper.BeginOutputReadLine();
+        helper = StartHelper("Angleasy01:80,Kapture02:55,Other03:40", line => { if (line == "Named Pipe Created") ready.Set(); });
         ready.Wait(10000);
         // The app's end takes the helper's connects on pool threads, shortly after.
         Thread.Sleep(200);
+    }
+
+    /// <summary>
+    /// Runs the helper, built beside the tests in the same configuration (bin/<config>/net48),
+    /// with those sensors around; each line it prints goes to output.
+    /// </summary>
+    public static Process StartHelper(string devices, Action<string> output)
+    {
+        var bin = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+        string dll = Path.Combine(bin.FullName, "../../../../../002_Zukunft/bin", bin.Parent.Name, "net10.0/Zukunft.dll");
+        var start = new ProcessStartInfo("dotnet", '"' + Path.GetFullPath(dll) + '"') { UseShellExecute = false, RedirectStandardOutput = true };
+        start.EnvironmentVariables["BLE_DEVICES"] = devices;
+        var helper = Process.Start(start);
+        helper.OutputDataReceived += (sender, e) => output(e.Data);
+        helper.BeginOutputReadLine();
+        return helper;
     }
 
     /// <summary>

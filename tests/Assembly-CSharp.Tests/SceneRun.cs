@@ -36,13 +36,7 @@ public class SceneRun : IDisposable
     /// </summary>
     public void Start(GameObject root)
     {
-        var bin = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-        string dll = Path.Combine(bin.FullName, "../../../../../002_Zukunft/bin", bin.Parent.Name, "net10.0/Zukunft.dll");
-        var start = new ProcessStartInfo("dotnet", '"' + Path.GetFullPath(dll) + '"') { UseShellExecute = false, RedirectStandardOutput = true };
-        start.EnvironmentVariables["BLE_DEVICES"] = "Angleasy01:80,Kapture02:15,Other03:40";
-        helper = Process.Start(start);
-        helper.OutputDataReceived += (sender, e) => { lock (HelperOutput) HelperOutput.AppendLine(e.Data); };
-        helper.BeginOutputReadLine();
+        helper = StartHelper("Angleasy01:80,Kapture02:15,Other03:40", line => { lock (HelperOutput) HelperOutput.AppendLine(line); });
         Root = root;
         root.SetActive(true);
         Until(() => Printed("Named Pipe Created"));

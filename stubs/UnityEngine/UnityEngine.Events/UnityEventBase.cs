@@ -18,11 +18,6 @@ namespace UnityEngine.Events
         /// </summary>
         public void AddPersistentListener(UnityAction call) => persistent.Add(call);
 
-        /// <summary>
-        /// Removes the runtime listeners; the persistent ones stay.
-        /// </summary>
-        public void RemoveAllListeners() => runtime.Clear();
-
         internal Delegate[] Calls() => persistent.Where(d => !(d.Target is Object o) || o).Concat(runtime).ToArray();
     }
 }

@@ -30,9 +30,7 @@ namespace UnityEngine
         /// </summary>
         public static void Frame()
         {
-            float now = (float)clock.Elapsed.TotalSeconds;
-            Time.deltaTime = now - Time.time;
-            Time.time = now;
+            Time.time = (float)clock.Elapsed.TotalSeconds;
             Time.frameCount++;
             foreach (var b in behaviours.ToArray())
             {

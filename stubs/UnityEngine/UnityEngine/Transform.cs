@@ -18,8 +18,6 @@ namespace UnityEngine
 
         public Transform parent { get => parentTr; set => SetParent(value); }
 
-        public int childCount => children.Count;
-
         /// <summary>
         /// Product of the local scales up the chain.
         /// </summary>
@@ -46,8 +44,6 @@ namespace UnityEngine
             get => parentTr == null ? localRotation : parentTr.rotation * localRotation;
             set => localRotation = parentTr == null ? value : Quaternion.Inverse(parentTr.rotation) * value;
         }
-
-        public Transform GetChild(int index) => children[index];
 
         public void SetParent(Transform parent) => SetParent(parent, true);
 
