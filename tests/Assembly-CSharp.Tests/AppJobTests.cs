@@ -90,6 +90,19 @@ public class AppJobTests : IClassFixture<SceneRun>
     }
 
     [Fact]
+    public void A05_ScanAgainKeepsTheConnectedSensorsPairable()
+    {
+        Assert.True(Click("Details/Done"));
+        Assert.True(Until(() => Active("UI"), 3) && Click(Side + "Expand"));
+        Assert.True(Until(() => Active("Details"), 3) && Click("Details/Scan"));
+        EngineHost.Run(1);
+        Assert.True(Interactable(Item("Angleasy01") + "/Expand") && Interactable(Item("Kapture02") + "/Expand"));
+        Assert.True(Click(Item("Kapture02") + "/Pairs/rightHand") && Click(Item("Kapture02") + "/Pairs/leftHand"));
+        Assert.True(Pairs.TryGetDeviceName(BodySegment.leftHand, out string hand) && hand == "Kapture02");
+        Assert.False(Pairs.TryGetDeviceName(BodySegment.rightHand, out _));
+    }
+
+    [Fact]
     public void A06_BatteryRepliesFillTheIconsAndLowBatteryShows()
     {
         Assert.True(Until(() => Active("Details/DeviceInfo/Head/Battery/75") && Active("Details/DeviceInfo/Hand_L/Battery/0")));

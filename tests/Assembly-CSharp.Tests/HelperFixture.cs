@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -17,9 +16,6 @@ using Xunit;
 public class HelperFixture : IDisposable
 {
     public readonly ModelsManager Models;
-    public readonly List<string> Found = new List<string>();
-    public readonly List<string> Connected = new List<string>();
-    public readonly List<string> Disconnected = new List<string>();
     readonly Process helper;
 
     public HelperFixture()
@@ -29,9 +25,6 @@ public class HelperFixture : IDisposable
         var data = ScriptableObject.CreateInstance<BodyDeviceData>();
         data.SetDeviceName(BodySegment.leftUpperArm, "Angleasy01");
         Models.SetBodyDeviceData(data);
-        Models.OnDeviceFounded += Found.Add;
-        Models.OnDeviceConnected += Connected.Add;
-        Models.OnDeviceDisconnected += Disconnected.Add;
         Models.EnableAutoConnectDevice();
 
         var ready = new ManualResetEventSlim();

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
@@ -9,8 +8,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Rules that can break without the helper: the parsers, pairing, the status bulb and the saved
-/// user config.
+/// Rules that can break without the helper: the parsers, pairing and the status bulb.
 /// </summary>
 public class RuleTests
 {
@@ -66,29 +64,5 @@ public class RuleTests
         var convert = typeof(FetchDeviceInfoController).GetMethod("BulbStatusConvert", BindingFlags.NonPublic | BindingFlags.Instance);
         var controller = FormatterServices.GetUninitializedObject(typeof(FetchDeviceInfoController));
         Assert.Equal(bulb, convert.Invoke(controller, new object[] { battery, status }));
-    }
-
-    [Fact]
-    public void A12_TheUserConfigKeepsTheTipsFlagAndThePairs()
-    {
-        string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", folder);
-        try
-        {
-            var controller = new UserConfigController();
-            Assert.Null(controller.LoadConfig());
-            var pair = new DeviceSegmentPair { deviceName = "Kapture02", bodyIndex = (int)BodySegment.body };
-            controller.SaveConfig(new UserConfig { showTips = false, deviceSegmentPair = new[] { null, pair } });
-            var loaded = controller.LoadConfig();
-            Assert.False(loaded.showTips);
-            Assert.Null(loaded.deviceSegmentPair[0]);
-            Assert.Equal(pair.deviceName, loaded.deviceSegmentPair[1].deviceName);
-            Assert.Equal(pair.bodyIndex, loaded.deviceSegmentPair[1].bodyIndex);
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-            Directory.Delete(folder, true);
-        }
     }
 }

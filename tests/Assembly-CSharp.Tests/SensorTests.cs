@@ -1,19 +1,17 @@
 using System;
 using System.Diagnostics;
-using System.Linq;
 using System.Threading;
 using UnityEngine;
 using Xunit;
 using static HelperFixture;
 
 /// <summary>
-/// The sensor side through ModelsManager and the helper, in order: found and connected, battery,
-/// motion, deploy, power off.
+/// What only the model level shows, through ModelsManager and the helper: calibration's mapping of
+/// the pose, and the deploy frames' timing and content.
 /// </summary>
 [TestCaseOrderer("ByNameOrderer", "Assembly-CSharp.Tests")]
 public class SensorTests : IClassFixture<HelperFixture>
 {
-    static readonly string[] Sensors = { "Angleasy01", "Kapture02" };
     readonly HelperFixture f;
 
     public SensorTests(HelperFixture fixture)
@@ -22,25 +20,9 @@ public class SensorTests : IClassFixture<HelperFixture>
     }
 
     [Fact]
-    public void A04_ScanFindsOnlyTheSensorsAndAutoConnectConnectsBoth()
-    {
-        f.Models.StartScanningDevice();
-        Assert.True(Until(() => f.Connected.Count == 2 && f.Models.ConnectedList.Count == 2));
-        Assert.Equal(Sensors, f.Found.OrderBy(n => n));
-        Assert.Equal(Sensors, f.Models.ConnectedList.OrderBy(n => n));
-        Assert.All(Sensors, n => Assert.Equal(DeviceInfo.ConnectStatus.connected, f.Models.GetDeviceStatus(n)));
-    }
-
-    [Fact]
-    public void A06_BatteryRepliesReachEachSensor()
-    {
-        Assert.True(Until(() => f.Models.GetDeviceBattery("Angleasy01") == 80 && f.Models.GetDeviceBattery("Kapture02") == 55));
-        Assert.Equal(-1, f.Models.GetDeviceBattery("Other03"));
-    }
-
-    [Fact]
     public void A07_RotationsTurnThePairedSegmentAndCalibrationMapsItToTheFront()
     {
+        f.Models.StartScanningDevice();
         var rotations = f.Models.RotationBySegment;
         Assert.True(Until(() => rotations.ContainsKey(BodySegment.leftUpperArm)));
         var first = rotations[BodySegment.leftUpperArm];
@@ -87,15 +69,6 @@ public class SensorTests : IClassFixture<HelperFixture>
             Thread.Sleep(200);
             Assert.Equal(0, client.Available);
         }
-    }
-
-    [Fact]
-    public void A10_PowerOffEmptiesTheListAndTheSensorsDisconnect()
-    {
-        f.Models.PowerOff();
-        Assert.Empty(f.Models.ConnectedList);
-        Assert.True(Until(() => f.Disconnected.Count == 2));
-        Assert.Equal(Sensors, f.Disconnected.OrderBy(n => n));
     }
 
     static double Dot(Quaternion a, Quaternion b) => Math.Abs(a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w);

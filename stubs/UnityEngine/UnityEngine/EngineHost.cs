@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -185,7 +186,8 @@ namespace UnityEngine
         /// <summary>
         /// One line per active object under root (all active roots when null), indented by depth:
         /// the name, then any text, image colour (#RRGGBBAA), toggle, dropdown value and
-        /// interactable state.
+        /// interactable state, then the local rotation (euler angles) and scale where not the
+        /// identity.
         /// </summary>
         public static string Show(GameObject root)
         {
@@ -229,6 +231,15 @@ namespace UnityEngine
                     sb.Append(" interactable=").Append(s.interactable);
                 }
             }
+            if (Math.Abs(t.localRotation.w) < 1 - 1e-6f)
+            {
+                sb.Append(" rotation=").Append(Triple(t.localRotation.eulerAngles));
+            }
+            var scale = t.localScale;
+            if (scale.x != 1 || scale.y != 1 || scale.z != 1)
+            {
+                sb.Append(" scale=").Append(Triple(scale));
+            }
             sb.Append('\n');
             foreach (var child in t.children)
             {
@@ -237,6 +248,8 @@ namespace UnityEngine
         }
 
         static bool Usable(Selectable s) => s != null && s.isActiveAndEnabled && s.IsInteractable();
+
+        static string Triple(Vector3 v) => string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", v.x, v.y, v.z);
 
         static string Hex(float v) => ((int)Math.Round(Math.Max(0, Math.Min(1, v)) * 255)).ToString("X2");
 

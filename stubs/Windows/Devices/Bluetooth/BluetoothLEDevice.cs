@@ -45,6 +45,7 @@ namespace Windows.Devices.Bluetooth
             if (ConnectionStatus == BluetoothConnectionStatus.Disconnected)
             {
                 ConnectionStatus = BluetoothConnectionStatus.Connected;
+                sensor.IsLinked = true;
                 Sensor.Post(() => ConnectionStatusChanged?.Invoke(this, null));
             }
             return Task.FromResult(new GattDeviceServicesResult(GattCommunicationStatus.Success, new[] { new GattDeviceService(sensor) }));

@@ -30,7 +30,8 @@ namespace Windows.Devices.Enumeration
 
         /// <summary>
         /// Added comes on a pool thread for each advertising sensor, with the requested properties
-        /// (connectable is true, others unknown); Removed follows when one powers off.
+        /// (connectable while no link to it is connected, others
+        /// unknown); Removed follows when one powers off.
         /// </summary>
         public void Start()
         {
@@ -50,7 +51,7 @@ namespace Windows.Devices.Enumeration
             {
                 foreach (Sensor sensor in sensors.Where(s => s.IsOn && Status == DeviceWatcherStatus.Started))
                 {
-                    var values = properties.ToDictionary(p => p, p => p == IS_CONNECTABLE ? (object)true : null);
+                    var values = properties.ToDictionary(p => p, p => p == IS_CONNECTABLE ? (object)!sensor.IsLinked : null);
                     Added?.Invoke(this, new DeviceInformation(sensor.Id, sensor.Name, values));
                 }
             });

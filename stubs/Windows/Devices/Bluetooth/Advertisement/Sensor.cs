@@ -21,6 +21,10 @@ namespace Windows.Devices.Bluetooth.Advertisement
         internal readonly string Name;
         internal readonly byte Battery;
         internal bool IsOn = true;
+        /// <summary>
+        /// A link to it is connected; only power off ends one here.
+        /// </summary>
+        internal bool IsLinked;
         internal event Action PoweredOff;
 
         private Sensor(string name, byte battery)
