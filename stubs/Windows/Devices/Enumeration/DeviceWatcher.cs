@@ -30,8 +30,8 @@ namespace Windows.Devices.Enumeration
 
         /// <summary>
         /// Added comes on a pool thread for each advertising sensor, with the requested properties
-        /// (connectable while no link to it is connected, others
-        /// unknown); Removed follows when one powers off.
+        /// (connectable while no link to it is connected, others unknown); Removed follows when
+        /// one powers off.
         /// </summary>
         public void Start()
         {
