@@ -103,8 +103,8 @@ public class BodySizeListView : MonoBehaviour
         bodySizeItemView.OnToggleSwitchOn += OnToggleSwitchOn;
         BodySizeItemViews.Add(bodySizeItemView);
         int index = BodySizeItemViews.IndexOf(bodySizeItemView);
-        // The index is captured once, when the item is added.
-        bodySizeItemView.OnRename += (itemView) => { OnRenameComplete?.Invoke(index, itemView.ItemName); };
+        // The index is looked up at the rename, since removing an earlier item moves this one.
+        bodySizeItemView.OnRename += (itemView) => { OnRenameComplete?.Invoke(BodySizeItemViews.IndexOf(itemView), itemView.ItemName); };
         // A newly added profile becomes the target of the next menu action.
         LastActionIndex = index;
     }

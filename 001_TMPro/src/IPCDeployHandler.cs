@@ -42,7 +42,7 @@ public class IPCDeployHandler : IDisposable
 
     public void StopDeploy()
     {
-        thread.Abort();
+        thread?.Abort();
     }
 
     void DeployingData()

@@ -108,6 +108,7 @@ public class ModelsManager : IDisposable {
         // Each member is null-checked because the IPC objects exist only after OpenIPCServer_TCP
         // has been called.
         if(sensorHandler != null) { sensorHandler.Dispose(); }
+        segmentInfoUpdator.StopUpdate();
         if(ipcServer != null) { ipcServer.Dispose(); }
         if(ipcDeployHandler != null) { ipcDeployHandler.Dispose(); }
     }

@@ -32,7 +32,17 @@ class NamedPipeServer
 
             server.BeginWaitForConnection((IAsyncResult IAsyncResult) =>
             {
-                OnConnected?.Invoke();
+                try
+                {
+                    // Ending the wait marks the pipe connected; it throws when the pipe was closed
+                    // before a client came.
+                    ((NamedPipeServerStream)IAsyncResult.AsyncState).EndWaitForConnection(IAsyncResult);
+                    OnConnected?.Invoke();
+                }
+                catch (Exception e)
+                {
+                    LoggerEx.LogInfo("OpenNamedPipeServer error:" + e.Message);
+                }
             }, server);
         }
         catch (Exception e)
@@ -104,9 +114,12 @@ class NamedPipeServer
             len = ioStream.ReadByte() * 256;
             len += ioStream.ReadByte();
             var inBuffer = new byte[len];
-            // A single Read may return fewer bytes than len, so a long message can arrive only
-            // partly decoded.
-            ioStream.Read(inBuffer, 0, len);
+            // A single Read may return fewer bytes than len, so reading goes on until the whole
+            // message is in or the stream ends.
+            for (int read = 0, n = 1; read < len && n > 0; read += n)
+            {
+                n = ioStream.Read(inBuffer, read, len - read);
+            }
 
             return streamEncoding.GetString(inBuffer);
         }

@@ -116,7 +116,8 @@ public class SegmentInfoUpdater
         //增加這個計時器的Elapsed事件
         updateTimer.Elapsed += new ElapsedEventHandler((object sernder, ElapsedEventArgs arg) =>
                {
-                   // The same Elapsed event has two handlers, so every tick calls Update twice.
+                   // The same Elapsed event has two handlers, so every tick calls Update twice,
+                   // one after the other.
                    Update();
                });
     }
@@ -134,7 +135,9 @@ public class SegmentInfoUpdater
     void Update()
     {
         // Runs on a thread-pool thread; SetDeviceSegmentBindingInfo must have been called, or
-        // bodyDeviceData is null and this throws.
+        // bodyDeviceData is null and this throws. Ticks may overlap, and calibration runs on the
+        // main thread, so the dictionaries are written under the lock.
+        lock (locker)
         for(int i = 0 ; i<SEGMENT_NUM ;i++)
         {
             BodySegment segment = (BodySegment)i;
@@ -179,6 +182,7 @@ public class SegmentInfoUpdater
     //Rawdata to transform
     public void Calibration_FrontDirection()
     {
+        lock (locker)
         for(int i = 0 ; i<SEGMENT_NUM ;i++)
         {
             BodySegment segment = (BodySegment)i;
@@ -203,6 +207,7 @@ public class SegmentInfoUpdater
     /// </summary>
     public void Calibration_LocalSegment()
     {
+        lock (locker)
         for(int i = 0 ; i<SEGMENT_NUM ;i++)
         {
             BodySegment segment = (BodySegment)i;

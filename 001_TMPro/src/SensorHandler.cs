@@ -40,8 +40,8 @@ public class SensorHandler : System.IDisposable
     object locker_deviceInfo = new object();
 
     /// <summary>
-    /// The lock guards only the reference; the list is read and changed from several threads
-    /// without it.
+    /// The getter's lock guards only the reference; the list is changed and iterated under
+    /// locker_connected.
     /// </summary>
     public List<string> ConnectedList {
         get{ lock(locker_connected){return _connectedlist;}}
@@ -127,7 +127,9 @@ public class SensorHandler : System.IDisposable
             }
         }
 
-        // Only one connect thread runs at a time; a new one starts if the last has ended.
+        // Only one connect thread runs at a time; a new one starts if the last has ended. It ends
+        // under the queue's lock, so a name queued meanwhile is never left behind.
+        lock(locker_connectdevice)
         if(connectThread == null || !connectThread.IsAlive)
         {
             connectThread = new Thread(ConnectQueuedDevices);
@@ -138,6 +140,7 @@ public class SensorHandler : System.IDisposable
     public void PowerOff_All()
     {
         // Needs the ID table because the power-off command is written by device ID.
+        lock(locker_connected)
         foreach(string name in ConnectedList)
         {
             if(DeviceIdByName.ContainsKey(name))
@@ -145,13 +148,14 @@ public class SensorHandler : System.IDisposable
                 PowerOff(name);
             }
         }
+        lock(locker_deviceInfo)
         foreach(KeyValuePair<string, DeviceInfo.DeviceInfoData> item in DeviceInfoById)
         {
             item.Value.SetStatus(DeviceInfo.ConnectStatus.disconnect);
         }
         // The list is cleared here rather than by the disconnect scanner, so its loop ends once
         // the list is empty.
-        ConnectedList.Clear();
+        lock(locker_connected) { ConnectedList.Clear(); }
     }
 
     public void PowerOff(string deviceName)
@@ -195,25 +199,26 @@ public class SensorHandler : System.IDisposable
         LoggerEx.LogInfo(LOG_TAG+"ConnectQueuedDevices Start");
         // Ends once the queue is empty; a name queued after that point starts a new thread through
         // ConnectDevice.
-        while (devicesWaitingForConnect.Count != 0) // has item waiting to connect
+        while (true) // has item waiting to connect
         {
             string name;
             lock(locker_connectdevice)
             {
+                if (devicesWaitingForConnect.Count == 0) { connectThread = null; break; }
                 name = devicesWaitingForConnect.Dequeue();
             }//some segament had been connectet.
             if(!ConnectedList.Contains(name))
             {
-                // Throws for a name the scanner has not reported; the throw is outside the try and
-                // ends this thread.
-                string id = DeviceIdByName[name];
-                DeviceInfoById[id].SetStatus(DeviceInfo.ConnectStatus.connecting);
                 try
                 {
+                    // Throws for a name the scanner has not reported; the catch logs it and the
+                    // next name is taken.
+                    string id = DeviceIdByName[name];
+                    DeviceInfoById[id].SetStatus(DeviceInfo.ConnectStatus.connecting);
                     if (BLE.Connect(id, SERVICE_ANGLEASY_MAIN, new string[]{CHARACTER_CONTROL_POINT, CHARACTOR_RAW_6DOF_DATA, CHARACTOR_ROTATION_VECTOR}))
                     {
                         DeviceInfoById[id].SetStatus(DeviceInfo.ConnectStatus.connected);
-                        ConnectedList.Add(name);
+                        lock(locker_connected) { ConnectedList.Add(name); }
                         OnDeviceConnected?.Invoke(name);
                         // The disconnect and battery loops stop when the connected list empties,
                         // so they are restarted here whenever a connect succeeds.
@@ -243,7 +248,6 @@ public class SensorHandler : System.IDisposable
             // Waits 100 ms between connection attempts.
             Thread.Sleep(100); //please set break, interval 100ms
         }
-        connectThread = null;
         LoggerEx.LogInfo(LOG_TAG+"ConnectQueuedDevices End");
     }
 
@@ -260,7 +264,7 @@ public class SensorHandler : System.IDisposable
                 // Throws if the reported name was never registered by the scanner.
                 string id = DeviceIdByName[deviceName];
                 DeviceInfoById[id].SetStatus(DeviceInfo.ConnectStatus.disconnect);
-                ConnectedList.Remove(deviceName);
+                lock(locker_connected) { ConnectedList.Remove(deviceName); }
                 OnDeviceDisconnected?.Invoke(deviceName);
             }
         }
@@ -273,7 +277,7 @@ public class SensorHandler : System.IDisposable
         BLE.Close();
         scanner.Dispose();
         reader.Dispose();
-        ConnectedList.Clear();
+        lock(locker_connected) { ConnectedList.Clear(); }
         devicesWaitingForConnect.Clear();
     }
 
@@ -288,6 +292,8 @@ public class SensorHandler : System.IDisposable
     {
         if (deviceName.Contains(DEVICE_PREFIX_ANGLEEASY) || deviceName.Contains(DEVICE_PREFIX_KAPTURE))
         {
+            // Both tables are changed under their locks, as other threads read them.
+            lock(locker_deviceInfo)
             if(DeviceInfoById.ContainsKey(deviceId))
             {
                 DeviceInfoById[deviceId].SetStatus(DeviceInfo.ConnectStatus.disconnect);
@@ -297,6 +303,7 @@ public class SensorHandler : System.IDisposable
                 DeviceInfoById.Add(deviceId, new DeviceInfo.DeviceInfoData(deviceName, deviceId));
             }
 
+            lock(locker_deviceId)
             if(DeviceIdByName.ContainsKey(deviceName))
             {
                 DeviceIdByName[deviceName] = deviceId;
@@ -316,7 +323,8 @@ public class SensorHandler : System.IDisposable
         {
             // Iterates a copy so connects and disconnects on other threads do not change the list
             // mid-loop.
-            List<string> deviceList = new List<string>(ConnectedList);
+            List<string> deviceList;
+            lock(locker_connected) { deviceList = new List<string>(ConnectedList); }
             foreach(string deviceName in deviceList)
             {
                 SentReadBatteryCommand(deviceName);

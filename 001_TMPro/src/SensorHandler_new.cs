@@ -89,8 +89,8 @@ public class SensorHandler_new : IDisposable
     /// </summary>
     public List<string> ConnectedList
     {
-        // The lock covers only fetching the reference. Callers iterate, add to and clear the
-        // returned list outside the lock.
+        // The lock covers only fetching the reference. This class adds to, removes from, clears
+        // and iterates the list under locker_connected.
         get
         {
             lock (locker_connected)
@@ -240,8 +240,9 @@ public class SensorHandler_new : IDisposable
             devicesWaitingForConnect.Enqueue(deviceName);
         }
 
-        // Only one connect thread is started at a time. A live thread picks up the new entry
-        // because its loop rechecks Count.
+        // Only one connect thread is started at a time. A running thread picks up the new entry
+        // because it checks the queue, and ends, under the same lock.
+        lock (locker_connectdevice)
         if (connectThread == null || !connectThread.IsAlive)
         {
             connectThread = new Thread(ConnectQueuedDevices);
@@ -257,13 +258,14 @@ public class SensorHandler_new : IDisposable
         UnityEngine.Debug.Log(LOG_TAG + "ConnectQueuedDevices Start");
         // The thread runs until the queue is empty. Devices queued meanwhile are handled by this
         // same thread.
-        while (devicesWaitingForConnect.Count != 0)
+        while (true)
         {
 
             string dequeueDevice;
 
             lock (locker_connectdevice)
             {
+                if (devicesWaitingForConnect.Count == 0) { connectThread = null; break; }
                 dequeueDevice = devicesWaitingForConnect.Dequeue();
             }
 
@@ -286,7 +288,6 @@ public class SensorHandler_new : IDisposable
             // Waits 100 ms between successive Connect calls.
             Thread.Sleep(100);
         }
-        connectThread = null;
 
         UnityEngine.Debug.Log(LOG_TAG + "ConnectQueuedDevices End");
     }
@@ -297,6 +298,7 @@ public class SensorHandler_new : IDisposable
     {
         // Only names with a known id get the command. After that, every known device is marked
         // disconnected and the list is emptied without waiting for disconnect events.
+        lock (locker_connected)
         foreach (string name in ConnectedList)
         {
             if (DeviceIdByName.ContainsKey(name))
@@ -308,7 +310,7 @@ public class SensorHandler_new : IDisposable
         {
             d.Value.SetStatus(DeviceInfo.ConnectStatus.disconnect);
         }
-        ConnectedList.Clear();
+        lock (locker_connected) { ConnectedList.Clear(); }
     }
     /// <summary>
     /// power off the certain device
@@ -360,7 +362,7 @@ public class SensorHandler_new : IDisposable
     public void Dispose()
     {
         bleAccesor.SelfFinalize();
-        ConnectedList.Clear();
+        lock (locker_connected) { ConnectedList.Clear(); }
         devicesWaitingForConnect.Clear();
     }
 
@@ -384,12 +386,13 @@ public class SensorHandler_new : IDisposable
         // This guard keeps OnDeviceConnected to one call per name while it stays in the list.
         if (ConnectedList.Contains(deviceName) == false)
         {
-            ConnectedList.Add(deviceName);
+            lock (locker_connected) { ConnectedList.Add(deviceName); }
             OnDeviceConnected?.Invoke(deviceName);
         }
 
         // The battery loop starts on the first connection. It ends once ConnectedList is empty and
-        // restarts on the next connection.
+        // restarts on the next connection; it ends under the same lock.
+        lock (locker_connected)
         if (readingBatteryThread == null || !readingBatteryThread.IsAlive)
         {
             readingBatteryThread = new Thread(SentReadBatteryCommandLoop);
@@ -405,7 +408,7 @@ public class SensorHandler_new : IDisposable
         DeviceInfoById[Id].SetStatus(DeviceInfo.ConnectStatus.disconnect);
         // Power is reset to 0, so a stale reading is not reported after disconnect.
         DeviceInfoById[Id].SetPower(0);
-        ConnectedList.Remove(deviceName);
+        lock (locker_connected) { ConnectedList.Remove(deviceName); }
         OnDeviceDisconnected?.Invoke(deviceName);
 
     }
@@ -431,11 +434,17 @@ public class SensorHandler_new : IDisposable
 
     private void SentReadBatteryCommandLoop()
     {
-        while (ConnectedList.Count > 0)
+        while (true)
         {
             // Iterates over a copy, since connect and disconnect events change the list from other
             // threads.
-            foreach (var deviceName in new List<string>(ConnectedList))
+            List<string> deviceList;
+            lock (locker_connected)
+            {
+                if (ConnectedList.Count == 0) { readingBatteryThread = null; break; }
+                deviceList = new List<string>(ConnectedList);
+            }
+            foreach (var deviceName in deviceList)
             {
                 SentReadBatteryCommand(deviceName);
             }

@@ -88,7 +88,7 @@ public class TCPServer : IPCServer
                 stream.Write(serverMessageAsByteArray, 0, serverMessageAsByteArray.Length);
             }
         }
-        catch (SocketException socketException)
+        catch (Exception socketException)
         {
             LoggerEx.LogInfo("Socket exception: " + socketException);
             return false;

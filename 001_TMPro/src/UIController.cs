@@ -1,3 +1,4 @@
+using System.Net;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -78,8 +79,12 @@ public class UIController : IController
     {
         if(isOn)
         {
-            // auto deploy
-            int port = int.Parse(view.SidePanelView.DeployPort.text);
+            // auto deploy; a field that holds no port turns the toggle back off
+            if (!int.TryParse(view.SidePanelView.DeployPort.text, out int port) || port > IPEndPoint.MaxPort)
+            {
+                view.SidePanelView.DeployToggle.SetIsOnWithoutNotify(false);
+                return;
+            }
 
             models.OpenIPCServer_TCP(port);
         }

@@ -100,7 +100,8 @@ public class NamedPipeClient
             {
                 Console.WriteLine("Read Length:" + len);
                 var outBuffer = new byte[len];
-                ioStream.Read(outBuffer, 0, len);
+                // A long message may arrive in several pieces, so reading waits for all of it.
+                ioStream.ReadExactly(outBuffer, 0, len);
                 return streamEncoding.GetString(outBuffer);
             }
             else

@@ -151,6 +151,12 @@ public class AppJobTests : IClassFixture<SceneRun>
     [Fact]
     public void A09_DeployStreamsToALoopbackClientWhileTheToggleIsOn()
     {
+        foreach (string none in new[] { "", "70000" })
+        {
+            // A field that holds no port turns the toggle back off.
+            Assert.True(Type(Side + "DeployPort", none) && Click(Side + "Deploy"));
+            Assert.False(Get<UnityEngine.UI.Toggle>(Side + "Deploy").isOn);
+        }
         int port = FreePort();
         Assert.True(Type(Side + "DeployPort", "x" + port));
         Assert.Equal(port.ToString(), Text(Side + "DeployPort"));
@@ -219,6 +225,15 @@ public class AppJobTests : IClassFixture<SceneRun>
         Assert.True(Click(Custom, true) && Click("Details/BodyManager/Menu/Remove"));
         Assert.Equal(17, Names(List).Length);
         Assert.True(Click("Details/Overlay/DeleteConfig/Confirm"));
+        Assert.Equal(16, Names(List).Length);
+
+        // After an earlier config is removed, a later one renames its own config.
+        Assert.True(Click("Details/BodyManager/New") && Click("Details/BodyManager/New"));
+        Assert.True(Click(Custom, true) && Click("Details/BodyManager/Menu/Remove") && Click("Details/Overlay/DeleteConfig/Confirm"));
+        Assert.True(Click(Custom, true) && Click("Details/BodyManager/Menu/Rename") && Type(Custom + "/Rename", "Later"));
+        Assert.True(Click(List + "/BodySizeItem(Clone)[0]") && Click(Custom) && Click("Details/BodyManager/Save"));
+        Assert.Equal("Later", Text(Side + "BodyDetails/Name"));
+        Assert.True(Click(Custom, true) && Click("Details/BodyManager/Menu/Remove") && Click("Details/Overlay/DeleteConfig/Confirm"));
         Assert.Equal(16, Names(List).Length);
     }
 

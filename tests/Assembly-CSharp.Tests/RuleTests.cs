@@ -1,14 +1,19 @@
 using System;
 using System.Collections.Generic;
+using System.IO.Pipes;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using Bluetooth;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Rules that can break without the helper: the parsers, pairing and the status bulb.
+/// Rules that can break without the helper: the parsers, the pipe's framing, pairing and the
+/// status bulb.
 /// </summary>
 public class RuleTests
 {
@@ -39,6 +44,34 @@ public class RuleTests
         Assert.True(raw.dataQueue.TryDequeue("Angleasy01", out var g) && g.gyroX == 0.5f && g.timestamp == 1234);
         Assert.False(rotation.dataQueue.TryDequeue("Angleasy01", out _) || raw.dataQueue.TryDequeue("Angleasy01", out _));
         Assert.Equal(42, info.Power);
+    }
+
+    [Fact]
+    public void AnEventSplitAcrossReadsArrivesWhole()
+    {
+        var ids = new Dictionary<string, string>();
+        var accesor = new ZBleAccesor(ids);
+        var found = new TaskCompletionSource<string>();
+        accesor.OnDeviceFound += name => found.TrySetResult(name);
+        try
+        {
+            using var events = new NamedPipeClientStream(".", "zble_serverin", PipeDirection.Out);
+            events.Connect(5000);
+            byte[] body = Encoding.Unicode.GetBytes(new Zukunft.CommandBuilder().AddactionType("founded").AddDeviceId("id1").AddArgs(new[] { "Angleasy01" }).Get());
+            events.Write(new[] { (byte)(body.Length >> 8), (byte)body.Length }, 0, 2);
+            events.Write(body, 0, 10);
+            events.Flush();
+            Thread.Sleep(200);
+            events.Write(body, 10, body.Length - 10);
+            events.Flush();
+            Assert.True(found.Task.Wait(5000));
+            Assert.Equal("Angleasy01", found.Task.Result);
+            Assert.Equal("id1", ids["Angleasy01"]);
+        }
+        finally
+        {
+            accesor.SelfFinalize();
+        }
     }
 
     [Fact]

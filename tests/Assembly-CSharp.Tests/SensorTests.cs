@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -68,6 +69,9 @@ public class SensorTests : IClassFixture<HelperFixture>
             }
             Thread.Sleep(200);
             Assert.Equal(0, client.Available);
+            // A message sent once the client has gone fails without throwing.
+            var server = (IPCServer)typeof(ModelsManager).GetField("ipcServer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f.Models);
+            Assert.False(server.SendMessage("x"));
         }
     }
 

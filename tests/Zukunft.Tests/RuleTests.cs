@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO.Pipes;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using Windows.Devices.Bluetooth;
 using Windows.Devices.Enumeration;
@@ -36,6 +37,12 @@ public class RuleTests
         Assert.Equal(new byte[] { 1, 44, 0x41, 0 }, frame[..4]);
         server.Write(new byte[] { 0, 4, 0x43, 0, 0x44, 0 });
         Assert.Equal("CD", client.ReadMessage());
+        // A frame that arrives in pieces is read whole.
+        Task<string> read = Task.Run(client.ReadMessage);
+        server.Write(new byte[] { 0, 4, 0x45 });
+        Thread.Sleep(200);
+        server.Write(new byte[] { 0, 0x46, 0 });
+        Assert.Equal("EF", read.Result);
         client.Disconnect();
     }
 
@@ -78,6 +85,8 @@ public class RuleTests
         ble.StartBleDeviceWatcher();
         Assert.True(found.Task.Wait(5000));
         var device = new BleDevice(found.Task.Result, HelperRun.Service, new[] { HelperRun.Char(1) });
+        Assert.True(await device.Connect());
+        // A repeated connect starts afresh.
         Assert.True(await device.Connect());
         Assert.False(await device.WriteValue(HelperRun.Char(2), new byte[] { 0x0A, 0xF1, 0x00 }, true));
         Assert.True(await device.WriteValue(HelperRun.Char(1), new byte[] { 0x0D, 0x00 }, true));

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
 using Windows.Foundation;
 using Windows.Storage.Streams;
 using Windows.Devices.Bluetooth;
@@ -76,6 +77,7 @@ namespace Zukunft
                 this.devService?.Dispose();
                 this.bluetoothLeDevice?.Dispose();
                 registeredCharByCharId.Clear();
+                interlockByCharId.Clear();
 
                 // A null result means no device for this id; only the device-not-available HRESULT
                 // is caught, other exceptions leave Connect.
@@ -110,13 +112,14 @@ namespace Zukunft
                     {
                         string serviceId = service.Uuid.ToString();
                         // Exact string match, first hit wins; a serviceId in upper case or braces
-                        // never matches.
-                        if (serviceId == this.serviceId)
+                        // never matches. The services not chosen are released.
+                        if (serviceId == this.serviceId && !hasSelectedService)
                         {
                             hasSelectedService = true;
                             this.devService = service;
-                            break;
+                            continue;
                         }
+                        service.Dispose();
                     }
                     if (!hasSelectedService)
                     {
@@ -249,8 +252,8 @@ namespace Zukunft
         public void OnCharacteristicChanged(GattCharacteristic sender, GattValueChangedEventArgs args)
         {
             string idx = sender.Uuid.ToString();
-            int interlock;
-            if (interlockByCharId.TryGetValue(idx, out interlock) && Interlocked.Exchange(ref interlock, 1) == 0)
+            ref int interlock = ref CollectionsMarshal.GetValueRefOrNullRef(interlockByCharId, idx);
+            if (!Unsafe.IsNullRef(ref interlock) && Interlocked.Exchange(ref interlock, 1) == 0)
             { 
                 try
                 {

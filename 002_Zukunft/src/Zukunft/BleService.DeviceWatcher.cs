@@ -98,9 +98,9 @@ namespace Zukunft
                         {
                             FoundedDevices.Add(deviceInfo);
                         }
-                        // Non-connectable devices are still kept, so a later update can announce
-                        // them once they become connectable.
-                        bool isConnectable = (bool)deviceInfo.Properties[REQUEST_CONNECTABLE];
+                        // Non-connectable devices, and those whose flag is unknown, are still kept,
+                        // so a later update can announce them once they become connectable.
+                        bool isConnectable = (bool?)deviceInfo.Properties[REQUEST_CONNECTABLE] == true;
 
                         if (isConnectable)
                             Event_DevieceFounded?.Invoke(deviceInfo.Id, deviceInfo.Name);
@@ -122,11 +122,11 @@ namespace Zukunft
                     {
                         if (devInfo.Id == deviceInfoUpdate.Id)
                         {
-                            bool connectable = (bool)devInfo.Properties[REQUEST_CONNECTABLE];
+                            bool connectable = (bool?)devInfo.Properties[REQUEST_CONNECTABLE] == true;
 
                             devInfo.Update(deviceInfoUpdate);
 
-                            bool newIsConnectable = (bool)devInfo.Properties[REQUEST_CONNECTABLE];
+                            bool newIsConnectable = (bool?)devInfo.Properties[REQUEST_CONNECTABLE] == true;
                             // Raised only when the flag goes from false to true. A true-to-true
                             // update raises nothing.
                             if (newIsConnectable == true && newIsConnectable != connectable)

@@ -50,7 +50,9 @@ namespace Zukunft
         public void Write(string deviceId, string characteristicId, byte[] buf)
         {
             // Only devices whose connection finished and were registered can be written to. Other
-            // ids are ignored without notice.
+            // ids are ignored without notice. Connections finish on other threads, so the map is
+            // read under the lock they store under.
+            lock (this)
             if (bleDevicesById != null && bleDevicesById.ContainsKey(deviceId))
             {
                 BleDevice dev = bleDevicesById[deviceId];
@@ -100,9 +102,14 @@ namespace Zukunft
                 chara.ValueChanged += myDev.OnCharacteristicChanged;
             }
 
-            // Connecting again to the same id replaces the earlier entry.
+            // Connecting again to the same id replaces the earlier entry, whose link is released
+            // so its events stop.
+            lock (this)
             if (bleDevicesById.ContainsKey(deviceId))
             {
+                bleDevicesById[deviceId].bluetoothLeDevice.ConnectionStatusChanged -= OnConnectionStatusChanged;
+                bleDevicesById[deviceId].devService.Dispose();
+                bleDevicesById[deviceId].bluetoothLeDevice.Dispose();
                 bleDevicesById[deviceId] = myDev;
             }
             else

@@ -25,8 +25,8 @@ namespace Zukunft
         {
             try
             {
-                // Any failure below, including a bad format, null fields or base64 errors, lands
-                // in the single catch and prints the same message.
+                // A message that is not JSON is reported as such; any other failure below, such as
+                // null fields or base64 errors, is reported with its own message.
                 CommandObject command = JsonSerializer.Deserialize<CommandObject>(message);
 
                 // An unknown action type matches no case and is ignored without output.
@@ -56,16 +56,20 @@ namespace Zukunft
                         break;
                 }
             }
-            catch
+            catch (JsonException)
             {
                 Console.WriteLine("Message format is not json");
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("Command failed: " + ex.Message);
             }
         }
 
         public void Dispose()
         {
-            // After disposal any further parse throws inside the try and is reported as a format
-            // error.
+            // After disposal any further command throws inside the try and is reported as
+            // failed.
             bleService = null;
         }
     }

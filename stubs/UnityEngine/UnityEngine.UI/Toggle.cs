@@ -56,6 +56,14 @@ namespace UnityEngine.UI
             }
         }
 
+        /// <summary>
+        /// Sets the state without raising onValueChanged.
+        /// </summary>
+        public void SetIsOnWithoutNotify(bool value)
+        {
+            m_IsOn = value;
+        }
+
         public void OnPointerClick(PointerEventData eventData)
         {
             if (eventData.button == PointerEventData.InputButton.Left && isActiveAndEnabled && IsInteractable())
