@@ -106,6 +106,7 @@ public class DeviceItemView : MonoBehaviour
     public void Init()
     {
         var isPaired = bodyDeviceData.TryGetBodySegment(DeviceName, out var pairedBodySegment);
+        bodyDeviceData.OnBodyDeviceDataChanged += DropSelectionPairedElsewhere;
         foreach (var pair in pairButtons)
         {
             pair.DeviceName = DeviceName;
@@ -121,19 +122,6 @@ public class DeviceItemView : MonoBehaviour
                 m_SelectedPairButton = pair;
             };
 
-            // If the selected segment gets paired to a different device, this item drops its
-            // selection.
-            bodyDeviceData.OnBodyDeviceDataChanged += (segment, deviceName) =>
-            {
-                if (m_SelectedPairButton != null)
-                {
-                    if (m_SelectedPairButton.BodySegment.Equals(segment) && DeviceName != deviceName)
-                    {
-                        m_SelectedPairButton.Deselect();
-                    }
-                }
-            };
-
             // Preselects the button for the segment this device is already paired with.
             if (isPaired)
             {
@@ -143,5 +131,27 @@ public class DeviceItemView : MonoBehaviour
                 }
             }
         }
+    }
+
+    /// <summary>
+    /// If the selected segment gets paired to a different device, this item drops its selection.
+    /// </summary>
+    private void DropSelectionPairedElsewhere(BodySegment segment, string deviceName)
+    {
+        if (m_SelectedPairButton != null)
+        {
+            if (m_SelectedPairButton.BodySegment.Equals(segment) && DeviceName != deviceName)
+            {
+                m_SelectedPairButton.Deselect();
+            }
+        }
+    }
+
+    /// <summary>
+    /// The shared data outlives the item, so the item's handler leaves with it.
+    /// </summary>
+    private void OnDestroy()
+    {
+        bodyDeviceData.OnBodyDeviceDataChanged -= DropSelectionPairedElsewhere;
     }
 }

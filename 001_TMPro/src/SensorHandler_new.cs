@@ -276,9 +276,9 @@ public class SensorHandler_new : IDisposable
             {
                 string Id = DeviceIdByName[dequeueDevice];
                 DeviceInfoById[Id].SetStatus(DeviceInfo.ConnectStatus.connecting);
-                // Only these three characteristics are passed to Connect. The raw 6DOF
-                // characteristic is not among them.
-                var subscribeCharacters = new string[] { CHARACTER_CONTROL_POINT, CHARACTER_TESTING_POINT, CHARACTOR_ROTATION_VECTOR };
+                // All four characteristics are passed to Connect, so both data parsers get
+                // their notifications.
+                var subscribeCharacters = new string[] { CHARACTER_CONTROL_POINT, CHARACTER_TESTING_POINT, CHARACTOR_RAW_6DOF_DATA, CHARACTOR_ROTATION_VECTOR };
                 bleAccesor.Connect(Id, SERVICE_ANGLEASY_MAIN, subscribeCharacters);
             }
             else

@@ -8,7 +8,7 @@ using static HelperFixture;
 
 /// <summary>
 /// What only the model level shows, through ModelsManager and the helper: calibration's mapping of
-/// the pose, and the deploy frames' timing and content.
+/// the pose, the raw 6DOF samples, and the deploy frames' timing and content.
 /// </summary>
 [TestCaseOrderer("ByNameOrderer", "Assembly-CSharp.Tests")]
 public class SensorTests : IClassFixture<HelperFixture>
@@ -33,6 +33,11 @@ public class SensorTests : IClassFixture<HelperFixture>
         Assert.True(Dot(first, later) < 0.999);
         Assert.True(Math.Abs(later.x) < 1e-3 && Math.Abs(later.z) < 1e-3);
         Assert.False(rotations.ContainsKey(BodySegment.head));
+        // The raw 6DOF characteristic is subscribed too, and its samples are queued by name.
+        var sensors = (SensorHandler_new)typeof(ModelsManager).GetField("sensorHandler", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f.Models);
+        Bluetooth.Raw6DOF raw = default;
+        Assert.True(Until(() => sensors.RawDataQueue.TryDequeue("Angleasy01", out raw)));
+        Assert.Equal(30, raw.gyroZ);
 
         var front = Quaternion.Euler(0, 90, 0);
         f.Models.SetFront(front);

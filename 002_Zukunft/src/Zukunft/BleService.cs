@@ -32,13 +32,18 @@ namespace Zukunft
                 var myDev = new BleDevice(deviceId, serviceId, characteristicId);
 
                 // Connecting runs on a background task, so this returns before the device is
-                // connected. Success is reported later through Event_DeviceConnected.
+                // connected. Success is reported later through Event_DeviceConnected; a failure,
+                // or an exception from the connect, through Event_DeviceDisconnected.
                 Task.Factory.StartNew(async () =>
                 {
-                    Boolean isConnected = await myDev.Connect();
+                    Boolean isConnected = await myDev.Connect().ContinueWith(connect => connect.Status == TaskStatus.RanToCompletion && connect.Result);
                     if (isConnected)
                     {
                         RegisteredDeviceEvents(myDev, deviceId);
+                    }
+                    else
+                    {
+                        Event_DeviceDisconnected?.Invoke(deviceId);
                     }
                 });
             }

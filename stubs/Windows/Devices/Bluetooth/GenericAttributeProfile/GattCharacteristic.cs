@@ -31,7 +31,7 @@ namespace Windows.Devices.Bluetooth.GenericAttributeProfile
         public event TypedEventHandler<GattCharacteristic, GattValueChangedEventArgs> ValueChanged;
 
         /// <summary>
-        /// Turning notifications on for the rotation vector starts its stream.
+        /// Turning notifications on for the raw 6DOF data or the rotation vector starts its stream.
         /// </summary>
         public Task<GattCommunicationStatus> WriteClientCharacteristicConfigurationDescriptorAsync(GattClientCharacteristicConfigurationDescriptorValue clientCharacteristicConfigurationDescriptorValue)
         {
@@ -41,18 +41,19 @@ namespace Windows.Devices.Bluetooth.GenericAttributeProfile
             }
             bool wasNotifying = IsNotifying;
             IsNotifying = clientCharacteristicConfigurationDescriptorValue != GattClientCharacteristicConfigurationDescriptorValue.None;
-            if (IsNotifying && !wasNotifying && Uuid == Sensor.Uuid(4))
+            if (IsNotifying && !wasNotifying && (Uuid == Sensor.Uuid(3) || Uuid == Sensor.Uuid(4)))
             {
-                Task.Run(StreamRotation);
+                Task.Run(Stream);
             }
             return Task.FromResult(GattCommunicationStatus.Success);
         }
 
         /// <summary>
-        /// Every 20 ms: uint32 timestamp ms, then float32 x, y, z, w of a unit quaternion turning
-        /// about z at 30 degrees a second, little-endian.
+        /// Every 20 ms, little-endian: uint32 timestamp ms, then for the rotation vector float32 x, y,
+        /// z, w of a unit quaternion turning about z at 30 degrees a second; for the raw 6DOF data
+        /// float32 accel x, y, z (gravity along z) and gyro x, y, z (that turn about z).
         /// </summary>
-        private async Task StreamRotation()
+        private async Task Stream()
         {
             while (IsNotifying && sensor.IsOn)
             {
@@ -61,10 +62,10 @@ namespace Windows.Devices.Bluetooth.GenericAttributeProfile
                 var stream = new MemoryStream();
                 var writer = new BinaryWriter(stream);
                 writer.Write(time);
-                writer.Write(0f);
-                writer.Write(0f);
-                writer.Write((float)Math.Sin(halfAngle));
-                writer.Write((float)Math.Cos(halfAngle));
+                foreach (float value in Uuid == Sensor.Uuid(3) ? new[] { 0f, 0f, 1f, 0f, 0f, 30f } : new[] { 0f, 0f, (float)Math.Sin(halfAngle), (float)Math.Cos(halfAngle) })
+                {
+                    writer.Write(value);
+                }
                 Sensor.Raise(() => Notify(stream.ToArray()));
                 await Task.Delay(20);
             }
