@@ -41,7 +41,7 @@ public class HelperFixture : IDisposable
     public static Process StartHelper(string devices, Action<string> output)
     {
         var bin = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-        string dll = Path.Combine(bin.FullName, "../../../../../002_Zukunft/bin", bin.Parent.Name, "net10.0/Zukunft.dll");
+        string dll = Path.Combine(bin.FullName, "../../../../../Zukunft/bin", bin.Parent.Name, "net10.0/Zukunft.dll");
         var start = new ProcessStartInfo("dotnet", '"' + Path.GetFullPath(dll) + '"') { UseShellExecute = false, RedirectStandardOutput = true };
         start.EnvironmentVariables["BLE_DEVICES"] = devices;
         var helper = Process.Start(start);
