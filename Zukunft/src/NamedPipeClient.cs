@@ -90,11 +90,9 @@ public class NamedPipeClient
 
         public string ReadString()
         {
-            int len = 0;
-
             // The high byte comes first, so bytes 0x01 0x2C give 300. At end of stream both reads
             // return -1, the length is negative, and an empty string is returned.
-            len = ioStream.ReadByte() * 256;
+            int len = ioStream.ReadByte() * 256;
             len += ioStream.ReadByte();
             if (len > 0)
             {
@@ -123,7 +121,7 @@ public class NamedPipeClient
             // Two prefix bytes hold at most 65535, so only that many payload bytes are sent.
             if (len > UInt16.MaxValue)
             {
-                len = (int)UInt16.MaxValue;
+                len = UInt16.MaxValue;
             }
             ioStream.WriteByte((byte)(len / 256));
             ioStream.WriteByte((byte)(len & 255));

@@ -57,7 +57,7 @@ public class RuleTests
         {
             using var events = new NamedPipeClientStream(".", "zble_serverin", PipeDirection.Out);
             events.Connect(5000);
-            byte[] body = Encoding.Unicode.GetBytes(new Zukunft.CommandBuilder().AddactionType("founded").AddDeviceId("id1").AddArgs(new[] { "Angleasy01" }).Get());
+            byte[] body = Encoding.Unicode.GetBytes(new Zukunft.CommandBuilder().AddActionType("founded").AddDeviceId("id1").AddArgs(new[] { "Angleasy01" }).Get());
             events.Write(new[] { (byte)(body.Length >> 8), (byte)body.Length }, 0, 2);
             events.Write(body, 0, 10);
             events.Flush();

@@ -82,7 +82,7 @@ sealed class HelperRun : IDisposable
 
     public void Send(string actionType, string deviceId = null, int characteristic = 0, params byte[] data)
     {
-        SendFrame(new CommandBuilder().AddactionType(actionType).AddDeviceId(deviceId)
+        SendFrame(new CommandBuilder().AddActionType(actionType).AddDeviceId(deviceId)
             .AddCharIds(characteristic == 0 ? null : new[] { Char(characteristic) }).AddData(data).Get());
     }
 
@@ -122,7 +122,7 @@ sealed class HelperRun : IDisposable
     {
         Send("startscan");
         string id = Next(m => m.actionType == "founded" && m.args[0] == name).deviceId;
-        SendFrame(new CommandBuilder().AddactionType("connect").AddDeviceId(id).AddServiceId(Service).AddCharIds(new[] { Char(1), Char(2), Char(4) }).Get());
+        SendFrame(new CommandBuilder().AddActionType("connect").AddDeviceId(id).AddServiceId(Service).AddCharIds(new[] { Char(1), Char(2), Char(4) }).Get());
         Assert.Equal(id, Next("connected")?.deviceId);
         return id;
     }

@@ -19,7 +19,7 @@ public class RuleTests
     [Fact]
     public void MessageJsonLeavesOutUnsetFields()
     {
-        string json = new CommandBuilder().AddactionType("registered").AddDeviceId("d").AddCharIds(new[] { "c" }).AddData(new byte[] { 1, 2, 3 }).Get();
+        string json = new CommandBuilder().AddActionType("registered").AddDeviceId("d").AddCharIds(new[] { "c" }).AddData(new byte[] { 1, 2, 3 }).Get();
         Assert.Equal("{\"actionType\":\"registered\",\"deviceId\":\"d\",\"characteristicIds\":[\"c\"],\"data\":\"AQID\"}", json);
     }
 
@@ -52,8 +52,8 @@ public class RuleTests
         Environment.SetEnvironmentVariable("BLE_DEVICES", "");
         var ble = new BleService();
         var said = new List<string>();
-        ble.Event_DevieceFounded += (id, name) => said.Add("founded " + id);
-        ble.Event_DevieceRemoved += id => said.Add("removed " + id);
+        ble.Event_DeviceFounded += (id, name) => said.Add("founded " + id);
+        ble.Event_DeviceRemoved += id => said.Add("removed " + id);
         ble.StartBleDeviceWatcher();
         object current = typeof(BleService).GetField("deviceWatcher", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ble);
         object other = DeviceInformation.CreateWatcher("", new string[0], DeviceInformationKind.AssociationEndpoint);
@@ -81,7 +81,7 @@ public class RuleTests
         Environment.SetEnvironmentVariable("BLE_DEVICES", "Solo01:70");
         var found = new TaskCompletionSource<string>();
         var ble = new BleService();
-        ble.Event_DevieceFounded += (id, name) => found.TrySetResult(id);
+        ble.Event_DeviceFounded += (id, name) => found.TrySetResult(id);
         ble.StartBleDeviceWatcher();
         Assert.True(found.Task.Wait(5000));
         var device = new BleDevice(found.Task.Result, HelperRun.Service, new[] { HelperRun.Char(1) });

@@ -42,13 +42,13 @@ namespace Bluetooth
         public void StartBleDeviceWatcher()
         {
             isScanning = true;
-            Send(new CommandBuilder().AddactionType("startscan"));
+            Send(new CommandBuilder().AddActionType("startscan"));
         }
 
         public void StopBleDeviceWatcher()
         {
             isScanning = false;
-            Send(new CommandBuilder().AddactionType("stopscan"));
+            Send(new CommandBuilder().AddActionType("stopscan"));
         }
 
         /// <summary>
@@ -61,12 +61,12 @@ namespace Bluetooth
 
         public void Connect(string deviceId, string serviceId, string[] characteristicIds)
         {
-            Send(new CommandBuilder().AddactionType("connect").AddDeviceId(deviceId).AddServiceId(serviceId).AddCharIds(characteristicIds));
+            Send(new CommandBuilder().AddActionType("connect").AddDeviceId(deviceId).AddServiceId(serviceId).AddCharIds(characteristicIds));
         }
 
         public void WriteData(string deviceId, string serviceId, string characteristicId, byte[] data)
         {
-            Send(new CommandBuilder().AddactionType("writedata").AddDeviceId(deviceId).AddCharIds(new[] { characteristicId }).AddData(data));
+            Send(new CommandBuilder().AddActionType("writedata").AddDeviceId(deviceId).AddCharIds(new[] { characteristicId }).AddData(data));
         }
 
         /// <summary>

@@ -107,8 +107,7 @@ namespace Zukunft
                 if (result.Status == GattCommunicationStatus.Success)
                 {
                     bool hasSelectedService = false;
-                    var services = result.Services;
-                    foreach (var service in services)
+                    foreach (var service in result.Services)
                     {
                         string serviceId = service.Uuid.ToString();
                         // Exact string match, first hit wins; a serviceId in upper case or braces
@@ -148,8 +147,7 @@ namespace Zukunft
 
                 if (result.Status == GattCommunicationStatus.Success)
                 {
-                    var characteristics = result.Characteristics;
-                    foreach (var item in characteristics)
+                    foreach (var item in result.Characteristics)
                     {
                         foreach (string s in characteristicId)
                         {
@@ -181,10 +179,10 @@ namespace Zukunft
         }
 
         /// <summary>
-        /// Works on selectedCharacteristic, which the caller must set first; idx is its UUID string
-        /// and becomes the registration key.
+        /// Works on selectedCharacteristic, which the caller must set first; charId is its UUID
+        /// string and becomes the registration key.
         /// </summary>
-        async Task<bool> subscribe_my_characteristics(string idx) 
+        async Task<bool> subscribe_my_characteristics(string charId) 
         {
             try
             {
@@ -196,7 +194,7 @@ namespace Zukunft
                     var status = await selectedCharacteristic.WriteClientCharacteristicConfigurationDescriptorAsync(value);
                     if (status == GattCommunicationStatus.Success)
                     {
-                        AddValueChangedHandler(idx);
+                        AddValueChangedHandler(charId);
                     }
                     else
                     {
@@ -212,7 +210,7 @@ namespace Zukunft
                     var status = await selectedCharacteristic.WriteClientCharacteristicConfigurationDescriptorAsync(value);
                     if (status == GattCommunicationStatus.Success)
                     {
-                        AddValueChangedHandler(idx);
+                        AddValueChangedHandler(charId);
                     }
                     else
                     {
@@ -223,7 +221,7 @@ namespace Zukunft
                 // so WriteValue can reach them.
                 if (_prop.HasFlag(GattCharacteristicProperties.Read) || _prop.HasFlag(GattCharacteristicProperties.Write) || _prop.HasFlag(GattCharacteristicProperties.WriteWithoutResponse))
                 {
-                    AddValueChangedHandler(idx);
+                    AddValueChangedHandler(charId);
                 }
             }
             catch
@@ -235,12 +233,12 @@ namespace Zukunft
         /// <summary>
         /// At most one registration per id; a repeat call keeps the first characteristic.
         /// </summary>
-        public void AddValueChangedHandler(string idx)
+        public void AddValueChangedHandler(string charId)
         {
-            if (!registeredCharByCharId.ContainsKey(idx))
+            if (!registeredCharByCharId.ContainsKey(charId))
             {
-                registeredCharByCharId.Add(idx, this.selectedCharacteristic);  
-                interlockByCharId.Add(idx, 0);
+                registeredCharByCharId.Add(charId, this.selectedCharacteristic);  
+                interlockByCharId.Add(charId, 0);
             }
         }
 
@@ -251,8 +249,8 @@ namespace Zukunft
         /// </summary>
         public void OnCharacteristicChanged(GattCharacteristic sender, GattValueChangedEventArgs args)
         {
-            string idx = sender.Uuid.ToString();
-            ref int interlock = ref CollectionsMarshal.GetValueRefOrNullRef(interlockByCharId, idx);
+            string charId = sender.Uuid.ToString();
+            ref int interlock = ref CollectionsMarshal.GetValueRefOrNullRef(interlockByCharId, charId);
             if (!Unsafe.IsNullRef(ref interlock) && Interlocked.Exchange(ref interlock, 1) == 0)
             { 
                 try

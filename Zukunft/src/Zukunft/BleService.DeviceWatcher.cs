@@ -12,8 +12,8 @@ namespace Zukunft
         DeviceWatcher deviceWatcher;
 
         public delegate void _OnDeviceWatcherEvent(string deviceId, string name);
-        public _OnDeviceWatcherEvent Event_DevieceFounded;
-        public _OnDeviceEvent Event_DevieceRemoved;
+        public _OnDeviceWatcherEvent Event_DeviceFounded;
+        public _OnDeviceEvent Event_DeviceRemoved;
 
         /// <summary>
         /// False when no watcher has been created yet.
@@ -103,7 +103,7 @@ namespace Zukunft
                         bool isConnectable = (bool?)deviceInfo.Properties[REQUEST_CONNECTABLE] == true;
 
                         if (isConnectable)
-                            Event_DevieceFounded?.Invoke(deviceInfo.Id, deviceInfo.Name);
+                            Event_DeviceFounded?.Invoke(deviceInfo.Id, deviceInfo.Name);
 
                     }
                 }
@@ -131,7 +131,7 @@ namespace Zukunft
                             // update raises nothing.
                             if (newIsConnectable == true && newIsConnectable != connectable)
                             {
-                                Event_DevieceFounded?.Invoke(devInfo.Id, devInfo.Name);
+                                Event_DeviceFounded?.Invoke(devInfo.Id, devInfo.Name);
                             }
                         }
                     }
@@ -161,7 +161,7 @@ namespace Zukunft
                     if (removeDevInfo != null)
                     {
                         FoundedDevices.Remove(removeDevInfo);
-                        Event_DevieceRemoved?.Invoke(deviceInfoUpdate.Id);
+                        Event_DeviceRemoved?.Invoke(deviceInfoUpdate.Id);
                     }
                 }
             }

@@ -93,8 +93,7 @@ namespace Zukunft
         /// </summary>
         void RegisteredDeviceEvents(BleDevice myDev, string deviceId)
         {
-            var device = myDev.bluetoothLeDevice;
-            device.ConnectionStatusChanged += OnConnectionStatusChanged;
+            myDev.bluetoothLeDevice.ConnectionStatusChanged += OnConnectionStatusChanged;
 
             // Forwards this device's notifications to the service-level event.
             myDev.Event_CharacteristicChanged += (string deviceId, string charId, byte[] data) =>
@@ -103,8 +102,7 @@ namespace Zukunft
             };
             foreach (var item in myDev.registeredCharByCharId)
             {
-                var chara = item.Value;
-                chara.ValueChanged += myDev.OnCharacteristicChanged;
+                item.Value.ValueChanged += myDev.OnCharacteristicChanged;
             }
 
             // Connecting again to the same id replaces the earlier entry, whose link is released

@@ -35,7 +35,7 @@ namespace Zukunft
         string[] characteristicIds;
         string[] args;
         string data;
-        public CommandBuilder AddactionType(string actionType)
+        public CommandBuilder AddActionType(string actionType)
         {
             try
             {

@@ -34,7 +34,7 @@ namespace Zukunft
             SendedCmdHelper command = new SendedCmdHelper();
 
             // Every BLE event becomes one JSON message on the write pipe.
-            ble.Event_DevieceFounded += (string deviceId, string deviceName) =>
+            ble.Event_DeviceFounded += (string deviceId, string deviceName) =>
             {
                 // Nameless devices are still sent to the pipe; only the console line is skipped.
                 if (!string.IsNullOrEmpty(deviceName))
@@ -45,7 +45,7 @@ namespace Zukunft
                 pipeclient_write.SendMessage(cmd);
             };
 
-            ble.Event_DevieceRemoved += (string deviceId) =>
+            ble.Event_DeviceRemoved += (string deviceId) =>
             {
                 if (!string.IsNullOrEmpty(deviceId))
                 {
@@ -85,16 +85,16 @@ namespace Zukunft
             // Ends when either pipe disconnects; Main then returns and the process exits.
             while (pipeclient_read.isConnected && pipeclient_write.isConnected)
             {
-                var idx = pipeclient_read.ReadMessage();
+                var message = pipeclient_read.ReadMessage();
 
-                if (!string.IsNullOrEmpty(idx))
+                if (!string.IsNullOrEmpty(message))
                 {
-                    System.Console.WriteLine(idx);
+                    System.Console.WriteLine(message);
                     // A fresh parser per message, disposed after use; ble and its device state
                     // persist across messages.
                     using (var ble_cmd = new RecievedCmdHelper(ble))
                     {
-                        ble_cmd.RecievedMsgParse(idx);
+                        ble_cmd.RecievedMsgParse(message);
                     }
                 }
 

@@ -19,7 +19,7 @@ namespace Zukunft
         {
             // The device name travels in the args field, not a dedicated name field.
             return new CommandBuilder()
-                   .AddactionType(ACTION_FOUNDED)
+                   .AddActionType(ACTION_FOUNDED)
                    .AddDeviceId(deviceId)
                    .AddArgs(new[] { deviceName })
                    .Get();
@@ -28,14 +28,14 @@ namespace Zukunft
         public string DeviceRemove(string deviceId)
         {
             return new CommandBuilder()
-                    .AddactionType(ACTION_REMOVED)
+                    .AddActionType(ACTION_REMOVED)
                     .AddDeviceId(deviceId)
                     .Get();
         }
         public string DeviceConnected(string deviceId)
         {
             return new CommandBuilder()
-                   .AddactionType(ACTION_CONNECTED)
+                   .AddActionType(ACTION_CONNECTED)
                    .AddDeviceId(deviceId)
                    .Get();
         }
@@ -43,7 +43,7 @@ namespace Zukunft
         public string DeviceDisconnected(string deviceId)
         {
             return new CommandBuilder()
-                   .AddactionType(ACTION_DISCONNECTED)
+                   .AddActionType(ACTION_DISCONNECTED)
                    .AddDeviceId(deviceId)
                    .Get();
         }
@@ -54,7 +54,7 @@ namespace Zukunft
         public string RegisteredValueChanged(string deviceId, string characteristicId, byte[] data)
         {
             return new CommandBuilder()
-                   .AddactionType(ACTION_REGISTERED)
+                   .AddActionType(ACTION_REGISTERED)
                    .AddDeviceId(deviceId)
                    .AddCharIds(new[] { characteristicId })
                    .AddData(data)
