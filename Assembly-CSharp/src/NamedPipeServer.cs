@@ -30,13 +30,13 @@ class NamedPipeServer
             server = new NamedPipeServerStream(pipeName, PipeDirection.InOut, maxNumberOfServerInstances: 1);
             Console.WriteLine("Waiting for connection");
 
-            server.BeginWaitForConnection((IAsyncResult IAsyncResult) =>
+            server.BeginWaitForConnection((IAsyncResult result) =>
             {
                 try
                 {
                     // Ending the wait marks the pipe connected; it throws when the pipe was closed
                     // before a client came.
-                    ((NamedPipeServerStream)IAsyncResult.AsyncState).EndWaitForConnection(IAsyncResult);
+                    ((NamedPipeServerStream)result.AsyncState).EndWaitForConnection(result);
                     OnConnected?.Invoke();
                 }
                 catch (Exception e)
@@ -107,11 +107,9 @@ class NamedPipeServer
 
         public string ReadString()
         {
-            int len = 0;
-
             // Reads a two-byte big-endian length prefix, then that many UTF-16 bytes. For example,
             // 0x01 0x02 gives 258.
-            len = ioStream.ReadByte() * 256;
+            int len = ioStream.ReadByte() * 256;
             len += ioStream.ReadByte();
             var inBuffer = new byte[len];
             // A single Read may return fewer bytes than len, so reading goes on until the whole
@@ -131,7 +129,7 @@ class NamedPipeServer
             // Writes at most 65535 bytes, because the length prefix holds only two bytes.
             if (len > UInt16.MaxValue)
             {
-                len = (int)UInt16.MaxValue;
+                len = UInt16.MaxValue;
             }
             ioStream.WriteByte((byte)(len / 256));
             ioStream.WriteByte((byte)(len & 255));
