@@ -85,7 +85,7 @@ public class BodyConfigController : IController
     /// </summary>
     void SaveConfig()
     {
-        int index = bodyManager.CurrenSelectedIndex;
+        int index = bodyManager.CurrentSelectedIndex;
         BodySizeConfig config = models.BodySizeConfigList[index];
         if (config.isCustomize)
         {

@@ -8,7 +8,7 @@ using TMPro;
 
 public class BodyManagerView : MonoBehaviour
 {
-    public delegate void _OnBodyConfigChage(int index);
+    public delegate void _OnBodyConfigChange(int index);
     public delegate void _OnRenameComplete(int index, string name);
 
     [SerializeField] private TextMeshProUGUI selectedText;
@@ -25,11 +25,11 @@ public class BodyManagerView : MonoBehaviour
     /// </summary>
     public List<BodySizeConfig> BodySizeConfigs { get; private set; } = new List<BodySizeConfig>();
     public _OnRenameComplete OnRenameComplete;
-    public _OnBodyConfigChage OnBodyConfigChange;
+    public _OnBodyConfigChange OnBodyConfigChange;
 
     public bool IsDirty;
     public int LastActionIndex => bodySizeListView.LastActionIndex;
-    public int CurrenSelectedIndex { get; private set; }
+    public int CurrentSelectedIndex { get; private set; }
 
     public event System.Action OnRemoveButtonClick;
     public event System.Action ResetDirtyRequest;
@@ -53,7 +53,7 @@ public class BodyManagerView : MonoBehaviour
 
     public void SetDirtyColor()
     {
-        bodySizeListView.SetDirty(CurrenSelectedIndex);
+        bodySizeListView.SetDirty(CurrentSelectedIndex);
     }
 
     public void AddBodyConfig(BodySizeConfig bodySizeConfig)
@@ -74,7 +74,7 @@ public class BodyManagerView : MonoBehaviour
     }
     private void UpdateSelectedTextAfterNaming(int index)
     {
-        if (index == CurrenSelectedIndex)
+        if (index == CurrentSelectedIndex)
         {
             ChangeSelectedText(index);
         }
@@ -98,7 +98,7 @@ public class BodyManagerView : MonoBehaviour
     private void OnToggleDelegate(int index)
     {
 
-        CurrenSelectedIndex = index;
+        CurrentSelectedIndex = index;
         OnBodyConfigChange?.Invoke(index);
     }
 

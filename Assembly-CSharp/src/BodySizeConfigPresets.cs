@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-public static class BodySizeConfigs_placeholder
+public static class BodySizeConfigPresets
 {
     /// <summary>
     /// A new list is built on each call, so callers may change it without affecting later calls.

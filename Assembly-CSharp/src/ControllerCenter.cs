@@ -25,7 +25,7 @@ public class ControllerCenter : MonoBehaviour
     }
 
     HumanBodyController humanBodyController;
-    UIController uIController;
+    UIController uiController;
     DetailsPanelController detailsPanelController;
     CalibrationController calibrationController;
     FetchDeviceInfoController fetchingDataController;
@@ -45,7 +45,7 @@ public class ControllerCenter : MonoBehaviour
         models.SetFront(view.HumanBodyView.HumanModel.transform.rotation);
 
         humanBodyController = new HumanBodyController(view.HumanBodyView, models);
-        uIController = new UIController(view.UIView, models);
+        uiController = new UIController(view.UIView, models);
         detailsPanelController = new DetailsPanelController(view.DetailsView, models);
         calibrationController = new CalibrationController(view.UIView.OverlayView.CalibrationView, models);
         fetchingDataController = new FetchDeviceInfoController(view.UIView, view.DetailsView, models);
@@ -57,7 +57,7 @@ public class ControllerCenter : MonoBehaviour
         models.EnableAutoConnectDevice();
 
         // Built after the UI controller, which the states use to toggle buttons and pages.
-        stateController = new State.StateController(uIController);
+        stateController = new State.StateController(uiController);
 
         var expandButton = view.UIView.ExpandButton;
         var doneButton = view.DetailsView.DoneButton;
@@ -96,7 +96,7 @@ public class ControllerCenter : MonoBehaviour
         // Null-conditional because Unity calls OnEnable before Awake has built the controllers on
         // the first activation.
         humanBodyController?.Enable();
-        uIController?.Enable();
+        uiController?.Enable();
         detailsPanelController?.Enable();
         calibrationController?.Enable();
         fetchingDataController?.Enable();
@@ -107,7 +107,7 @@ public class ControllerCenter : MonoBehaviour
     void OnDisable()
     {
         humanBodyController?.Disable();
-        uIController?.Disable();
+        uiController?.Disable();
         detailsPanelController?.Disable();
         calibrationController.Disable();
         fetchingDataController?.Disable();
@@ -132,7 +132,7 @@ public class ControllerCenter : MonoBehaviour
 
         // A calibration can start from either the calibrated or the non-calibrated state.
         if (stateController.CurrentState == stateController.NonCalibratedState || 
-            stateController.CurrentState == stateController.CalibtatedState)
+            stateController.CurrentState == stateController.CalibratedState)
         {
             if (calibrationController.IsCalibrating)
             {
@@ -145,7 +145,7 @@ public class ControllerCenter : MonoBehaviour
         if (stateController.CurrentState == stateController.CalibratingState && 
             !calibrationController.IsCalibrating && calibrationController.IsCalibrated)
         {
-            stateController.ToState(stateController.CalibtatedState);
+            stateController.ToState(stateController.CalibratedState);
         }
 
         if (stateController.CurrentState == stateController.CalibratingState && 
@@ -156,21 +156,21 @@ public class ControllerCenter : MonoBehaviour
 
         // Deploying is reachable only from the calibrated state, and losing the port connection
         // returns to it.
-        if (stateController.CurrentState == stateController.CalibtatedState && models.IsDeployPortConnect)
+        if (stateController.CurrentState == stateController.CalibratedState && models.IsDeployPortConnect)
         {
             stateController.ToState(stateController.DeployingState);
         }
 
         if (stateController.CurrentState == stateController.DeployingState && !models.IsDeployPortConnect)
         {
-            stateController.ToState(stateController.CalibtatedState);
+            stateController.ToState(stateController.CalibratedState);
         }
     }
 
 
     void ChangeToCalibratedState()
     {
-        stateController.ToState(stateController.CalibtatedState);
+        stateController.ToState(stateController.CalibratedState);
     }
 
     void OnApplicationQuit()

@@ -151,10 +151,10 @@ public class HumanBodyView : MonoBehaviour
     /// </summary>
     private void CalcBodyPart(Vector3 start, Vector3 end, GameObject target, float length)
     {
-        float orginLength = Vector3.Distance(start, end);
+        float originLength = Vector3.Distance(start, end);
 
         // Example: length 30 (cm) over a 0.25 m span gives 30 / 0.25 * 0.01 = 1.2.
-        float targetScale = length / orginLength * 0.01f;
+        float targetScale = length / originLength * 0.01f;
         // Multiplies the existing scale, so repeated resizes compound.
         target.transform.localScale = target.transform.localScale * targetScale;
     }

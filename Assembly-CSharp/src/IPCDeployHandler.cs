@@ -54,7 +54,7 @@ public class IPCDeployHandler : IDisposable
 
                 // The frame size is fixed at three floats per segment. Segments without rotations
                 // leave zeros at the end.
-                float[] testEuler = new float[Enum.GetNames(typeof(BodySegment)).Length * 3];
+                float[] frame = new float[Enum.GetNames(typeof(BodySegment)).Length * 3];
                 int segment_Index = 0;
                 // The keys are copied first, so the loop does not enumerate the live dictionary
                 // while another thread changes it.
@@ -63,16 +63,16 @@ public class IPCDeployHandler : IDisposable
                 foreach (var key in keys)
                 {
                     var euler = rotationBySegment[key].eulerAngles;
-                    testEuler[3 * segment_Index + 0] = euler.x;
-                    testEuler[3 * segment_Index + 1] = euler.y;
-                    testEuler[3 * segment_Index + 2] = euler.z;
+                    frame[3 * segment_Index + 0] = euler.x;
+                    frame[3 * segment_Index + 1] = euler.y;
+                    frame[3 * segment_Index + 2] = euler.z;
                     segment_Index++;
                 }
 
                 // Four bytes per float. For example, 8 segments give 24 floats and 96 bytes, in
                 // the machine's native byte order.
-                byte[] byteArray = new byte[testEuler.Length * 4];
-                System.Buffer.BlockCopy(testEuler, 0, byteArray, 0, byteArray.Length);
+                byte[] byteArray = new byte[frame.Length * 4];
+                System.Buffer.BlockCopy(frame, 0, byteArray, 0, byteArray.Length);
 
                 server.SendMessage(byteArray);
             }

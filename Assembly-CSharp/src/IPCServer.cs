@@ -5,7 +5,7 @@ using System;
 /// </summary>
 public abstract class IPCServer : IDisposable
 {
-    public abstract event Action<string> OnRecievedMessage;
+    public abstract event Action<string> OnReceivedMessage;
 
     public abstract void CreateConnection();
     public abstract void AbortConnection();

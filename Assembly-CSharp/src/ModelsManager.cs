@@ -16,7 +16,7 @@ public class ModelsManager : IDisposable {
     /// Passes through the updater's dictionary itself; the lock there only guards the reference, so
     /// readers see values being written from the timer thread.
     /// </summary>
-    public Dictionary<BodySegment, Quaternion> RotationBySegment { get { return segmentInfoUpdator.RotationBySegment; } }
+    public Dictionary<BodySegment, Quaternion> RotationBySegment { get { return segmentInfoUpdater.RotationBySegment; } }
     /// <summary>
     /// The lock guards only swapping the reference, not reads or writes of entries in the returned
     /// dictionary.
@@ -42,7 +42,7 @@ public class ModelsManager : IDisposable {
     Dictionary<BodySegment, Quaternion> _LocalRotationBySegment = new Dictionary<BodySegment, Quaternion>();
 
     SensorHandler_new sensorHandler;
-    SegmentInfoUpdater segmentInfoUpdator;
+    SegmentInfoUpdater segmentInfoUpdater;
 
     IPCServer ipcServer;
     IPCDeployHandler ipcDeployHandler;
@@ -52,7 +52,7 @@ public class ModelsManager : IDisposable {
         sensorHandler = new SensorHandler_new();
         // The updater shares the handler's rotation queue, so the handler must exist before the
         // updater is built.
-        segmentInfoUpdator = new SegmentInfoUpdater(sensorHandler.RotationQueue);
+        segmentInfoUpdater = new SegmentInfoUpdater(sensorHandler.RotationQueue);
         sensorHandler.OnDeviceFounded += EventAdapter_OnDeviceFounded;
         sensorHandler.OnDeviceConnected += EventAdapter_OnDeviceConnected;
         // Runs after the event adapter and directly on the connect thread, so the segment updater
@@ -72,29 +72,29 @@ public class ModelsManager : IDisposable {
         this.BodyDeviceData = bodyDeviceData;
         // Until this is called the updater has no binding data, so starting updates before it
         // would fail on the first tick.
-        segmentInfoUpdator.SetDeviceSegmentBindingInfo(this.BodyDeviceData);
+        segmentInfoUpdater.SetDeviceSegmentBindingInfo(this.BodyDeviceData);
     }
 
     public void StartScanningDevice() { sensorHandler.StartScanningDevice(); }
     public void StopScanningDevice() { sensorHandler.StopScanningDevice(); }
-    public void StartUpdateSensorAndSegment() { segmentInfoUpdator.StartUpdate(); }
-    public void StopUpdateSensorAndSegment() { segmentInfoUpdator.StopUpdate(); }
+    public void StartUpdateSensorAndSegment() { segmentInfoUpdater.StartUpdate(); }
+    public void StopUpdateSensorAndSegment() { segmentInfoUpdater.StopUpdate(); }
 
     /// <summary>
     /// 設定正前方定義
     /// </summary>
     /// <param name="quaternion">設定目標quaternion</param>
-    public void SetFront(Quaternion quaternion) { segmentInfoUpdator.SetFront(quaternion); }
+    public void SetFront(Quaternion quaternion) { segmentInfoUpdater.SetFront(quaternion); }
 
     /// <summary>
     /// 校正身體段落的正前方
     /// </summary>
-    public void Calibration_Front() { segmentInfoUpdator.Calibration_FrontDirection(); }
+    public void Calibration_Front() { segmentInfoUpdater.Calibration_FrontDirection(); }
 
     /// <summary>
     /// 校正身體段落的area
     /// </summary>
-    public void Calibration_Local(){ segmentInfoUpdator.Calibration_LocalSegment(); }
+    public void Calibration_Local(){ segmentInfoUpdater.Calibration_LocalSegment(); }
 
     public void ConnectDevice(string deviceName) { sensorHandler.ConnectDevice(deviceName); }
     public void EnableAutoConnectDevice() { sensorHandler.EnableAutoConnect(); }
@@ -108,7 +108,7 @@ public class ModelsManager : IDisposable {
         // Each member is null-checked because the IPC objects exist only after OpenIPCServer_TCP
         // has been called.
         if(sensorHandler != null) { sensorHandler.Dispose(); }
-        segmentInfoUpdator.StopUpdate();
+        segmentInfoUpdater.StopUpdate();
         if(ipcServer != null) { ipcServer.Dispose(); }
         if(ipcDeployHandler != null) { ipcDeployHandler.Dispose(); }
     }
@@ -132,7 +132,7 @@ public class ModelsManager : IDisposable {
     public void InitBodySizeConfigList()
     {
         // Replaces the whole list, so indexes held from an earlier list no longer apply.
-        this.BodySizeConfigList = BodySizeConfigs_placeholder.Get();
+        this.BodySizeConfigList = BodySizeConfigPresets.Get();
         OnBodySizeConfigChanged?.Invoke();
         OnBodySizeConfigInit?.Invoke();
     }
@@ -163,9 +163,9 @@ public class ModelsManager : IDisposable {
     {
         // Restarts updates if either side has stopped; StartUpdate only re-enables the timer, so
         // calling it again is harmless.
-        if(!sensorHandler.IsPollingSensorData || !segmentInfoUpdator.IsUpdating)
+        if(!sensorHandler.IsPollingSensorData || !segmentInfoUpdater.IsUpdating)
         {
-            segmentInfoUpdator.StartUpdate();
+            segmentInfoUpdater.StartUpdate();
         }
     }
 
@@ -199,9 +199,9 @@ public class ModelsManager : IDisposable {
         ipcServer.SendMessage(data);
     }
 
-    public void SendIPCMessage(string messge)
+    public void SendIPCMessage(string message)
     {
-        ipcServer.SendMessage(messge);   
+        ipcServer.SendMessage(message);   
     }
     
     /// <summary>

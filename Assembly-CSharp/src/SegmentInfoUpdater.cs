@@ -110,11 +110,11 @@ public class SegmentInfoUpdater
         //創建一個計時器
         updateTimer = new Timer(updateInterval);
         //增加這個計時器的Elapsed事件
-        updateTimer.Elapsed += new ElapsedEventHandler((object sernders,ElapsedEventArgs arg)=>{Update();});
+        updateTimer.Elapsed += new ElapsedEventHandler((object sender,ElapsedEventArgs arg)=>{Update();});
         //設定是否重複計時
         updateTimer.AutoReset = true;
         //增加這個計時器的Elapsed事件
-        updateTimer.Elapsed += new ElapsedEventHandler((object sernder, ElapsedEventArgs arg) =>
+        updateTimer.Elapsed += new ElapsedEventHandler((object sender, ElapsedEventArgs arg) =>
                {
                    // The same Elapsed event has two handlers, so every tick calls Update twice,
                    // one after the other.

@@ -18,8 +18,8 @@ public class SensorHandler : System.IDisposable
     const string SERVICE_ANGLEASY_MAIN = "a55c1822-d988-4167-b1aa-967ba734ede6";
     const string CHARACTER_CONTROL_POINT = "a55c0001-d988-4167-b1aa-967ba734ede6";
     const string CHARACTER_TESTING_POINT = "a55c0002-d988-4167-b1aa-967ba734ede6";
-    const string CHARACTOR_RAW_6DOF_DATA = "a55c0003-d988-4167-b1aa-967ba734ede6";
-    const string CHARACTOR_ROTATION_VECTOR = "a55c0004-d988-4167-b1aa-967ba734ede6";
+    const string CHARACTER_RAW_6DOF_DATA = "a55c0003-d988-4167-b1aa-967ba734ede6";
+    const string CHARACTER_ROTATION_VECTOR = "a55c0004-d988-4167-b1aa-967ba734ede6";
     const string DEVICE_PREFIX_ANGLEEASY = "Angleasy";
     const string DEVICE_PREFIX_KAPTURE = "Kapture";
     const string LOG_TAG = "[SensorHandler] ";
@@ -74,7 +74,7 @@ public class SensorHandler : System.IDisposable
         scanner.OnDeviceFounded += CheckSupportDevice;
         // The parser is handed the dictionary instance itself, so later additions made here are
         // visible to it.
-        rotationParser = new RotationDataParser(CHARACTOR_ROTATION_VECTOR, DeviceIdByName);
+        rotationParser = new RotationDataParser(CHARACTER_ROTATION_VECTOR, DeviceIdByName);
         batteryParser = new BatteryParser(CHARACTER_CONTROL_POINT, DeviceInfoById);
         reader.AddParser(rotationParser);
         reader.AddParser(batteryParser);
@@ -215,7 +215,7 @@ public class SensorHandler : System.IDisposable
                     // next name is taken.
                     string id = DeviceIdByName[name];
                     DeviceInfoById[id].SetStatus(DeviceInfo.ConnectStatus.connecting);
-                    if (BLE.Connect(id, SERVICE_ANGLEASY_MAIN, new string[]{CHARACTER_CONTROL_POINT, CHARACTOR_RAW_6DOF_DATA, CHARACTOR_ROTATION_VECTOR}))
+                    if (BLE.Connect(id, SERVICE_ANGLEASY_MAIN, new string[]{CHARACTER_CONTROL_POINT, CHARACTER_RAW_6DOF_DATA, CHARACTER_ROTATION_VECTOR}))
                     {
                         DeviceInfoById[id].SetStatus(DeviceInfo.ConnectStatus.connected);
                         lock(locker_connected) { ConnectedList.Add(name); }

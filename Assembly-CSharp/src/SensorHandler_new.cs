@@ -35,8 +35,8 @@ public class SensorHandler_new : IDisposable
     private const string SERVICE_ANGLEASY_MAIN = "a55c1822-d988-4167-b1aa-967ba734ede6";
     private const string CHARACTER_CONTROL_POINT = "a55c0001-d988-4167-b1aa-967ba734ede6";
     private const string CHARACTER_TESTING_POINT = "a55c0002-d988-4167-b1aa-967ba734ede6";
-    private const string CHARACTOR_RAW_6DOF_DATA = "a55c0003-d988-4167-b1aa-967ba734ede6";
-    private const string CHARACTOR_ROTATION_VECTOR = "a55c0004-d988-4167-b1aa-967ba734ede6";
+    private const string CHARACTER_RAW_6DOF_DATA = "a55c0003-d988-4167-b1aa-967ba734ede6";
+    private const string CHARACTER_ROTATION_VECTOR = "a55c0004-d988-4167-b1aa-967ba734ede6";
 
     private const string DEVICE_PREFIX_ANGLEEASY = "Angleasy";
     private const string DEVICE_PREFIX_KAPTURE = "Kapture";
@@ -174,8 +174,8 @@ public class SensorHandler_new : IDisposable
         parsers = new List<IBLEParser>();
         // The same DeviceIdByName instance goes to the accessor and the two data parsers. The
         // battery parser gets DeviceInfoById instead.
-        rotationParser = new RotationDataParser(CHARACTOR_ROTATION_VECTOR, DeviceIdByName);
-        rawDataParser = new Raw6DOFDataParser(CHARACTOR_RAW_6DOF_DATA, DeviceIdByName);
+        rotationParser = new RotationDataParser(CHARACTER_ROTATION_VECTOR, DeviceIdByName);
+        rawDataParser = new Raw6DOFDataParser(CHARACTER_RAW_6DOF_DATA, DeviceIdByName);
         batteryParser = new BatteryParser(CHARACTER_CONTROL_POINT, DeviceInfoById);
 
         parsers.Add(rotationParser);
@@ -278,7 +278,7 @@ public class SensorHandler_new : IDisposable
                 DeviceInfoById[Id].SetStatus(DeviceInfo.ConnectStatus.connecting);
                 // All four characteristics are passed to Connect, so both data parsers get
                 // their notifications.
-                var subscribeCharacters = new string[] { CHARACTER_CONTROL_POINT, CHARACTER_TESTING_POINT, CHARACTOR_RAW_6DOF_DATA, CHARACTOR_ROTATION_VECTOR };
+                var subscribeCharacters = new string[] { CHARACTER_CONTROL_POINT, CHARACTER_TESTING_POINT, CHARACTER_RAW_6DOF_DATA, CHARACTER_ROTATION_VECTOR };
                 bleAccesor.Connect(Id, SERVICE_ANGLEASY_MAIN, subscribeCharacters);
             }
             else

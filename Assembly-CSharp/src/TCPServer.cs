@@ -15,7 +15,7 @@ public class TCPServer : IPCServer
     const string LOG_TAG = "[TCPServer] ";
     const int DEFAULT_PORT = 7001;
 
-    public override event Action<string> OnRecievedMessage;
+    public override event Action<string> OnReceivedMessage;
 
     TcpListener _tcpListener;
     TcpListener tcpListener 
@@ -57,7 +57,7 @@ public class TCPServer : IPCServer
 
     public override void CreateConnection()
     {
-        tcpListenerThread = new Thread(new ThreadStart(ListenForIncommingRequests));
+        tcpListenerThread = new Thread(new ThreadStart(ListenForIncomingRequests));
         tcpListenerThread.IsBackground = true;
         tcpListenerThread.Start();
     }
@@ -119,7 +119,7 @@ public class TCPServer : IPCServer
         return true;
     }
 
-    void ListenForIncommingRequests()
+    void ListenForIncomingRequests()
     {
         try
         {
@@ -143,14 +143,14 @@ public class TCPServer : IPCServer
                             int length;
                             while ((length = stream.Read(bytes, 0, bytes.Length)) != 0)
                             {
-                                // Handle the revcieved Data
-                                var incommingData = new byte[length];
-                                Array.Copy(bytes, 0, incommingData, 0, length);
+                                // Handle the received Data
+                                var incomingData = new byte[length];
+                                Array.Copy(bytes, 0, incomingData, 0, length);
                                 // Each read is decoded on its own, so one message may be split
                                 // across several events, or several messages joined into one.
-                                string revcievedMessage = Encoding.ASCII.GetString(incommingData);
+                                string receivedMessage = Encoding.ASCII.GetString(incomingData);
 
-                                OnRecievedMessage?.Invoke(revcievedMessage);
+                                OnReceivedMessage?.Invoke(receivedMessage);
                             }
                         }
                         catch (Exception e)

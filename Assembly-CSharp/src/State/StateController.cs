@@ -12,7 +12,7 @@ namespace State
         public AppState WaitForPairingState { get; }
         public AppState NonCalibratedState { get; }
         public AppState CalibratingState { get; }
-        public AppState CalibtatedState { get; }
+        public AppState CalibratedState { get; }
         public AppState DeployingState { get; }
         public AppState CurrentState { get; private set; }
 
@@ -33,7 +33,7 @@ namespace State
                 SetButtons(true, false, true);
             });
             CalibratingState = new AppState(() => SetButtons(false, false, false));
-            CalibtatedState = new AppState(() => SetButtons(true, true, true));
+            CalibratedState = new AppState(() => SetButtons(true, true, true));
             DeployingState = new AppState(() => SetButtons(false, true, true));
         }
 
