@@ -269,7 +269,7 @@ namespace Zukunft
         /// True only when the id is registered and the device reports Success; an unknown id,
         /// another status or any exception gives false.
         /// </summary>
-        public async Task<bool> WriteValue(string charateristicId, byte[] data, bool withResponse)
+        public async Task<bool> WriteValue(string charId, byte[] data, bool withResponse)
         {
             try
             {
@@ -285,9 +285,9 @@ namespace Zukunft
                 var valueBuffer = writer.DetachBuffer();
 
 
-                if (registeredCharByCharId.ContainsKey(charateristicId))
+                if (registeredCharByCharId.ContainsKey(charId))
                 {
-                    var result = await registeredCharByCharId[charateristicId].WriteValueWithResultAsync(valueBuffer, option);
+                    var result = await registeredCharByCharId[charId].WriteValueWithResultAsync(valueBuffer, option);
                     if (result.Status == GattCommunicationStatus.Success)
                     {
                         return true;
